@@ -1,0 +1,7 @@
+namespace GalreRo.ExternalEvents
+{
+    public class BulkImportEventResult
+    {
+        public static Result.EventResult status;
+    }
+}

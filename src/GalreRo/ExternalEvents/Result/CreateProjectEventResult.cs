@@ -1,0 +1,7 @@
+namespace GalreRo.ExternalEvents
+{
+    public class CreateProjectEventResult
+    {
+        public static bool Result { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalreRo.ExternalEvents
+{
+    public class ExportEventResult
+    {
+        public static Result.EventResult status;
+    }
+}

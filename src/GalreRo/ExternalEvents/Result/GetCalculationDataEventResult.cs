@@ -1,0 +1,7 @@
+namespace GalreRo.ExternalEvents
+{
+    public class GetCalculationDataEventResult
+    {
+        public static Result.EventResult status;
+    }
+}

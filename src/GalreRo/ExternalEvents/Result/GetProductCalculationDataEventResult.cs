@@ -1,0 +1,7 @@
+namespace GalreRo.ExternalEvents
+{
+    public class GetProductCalculationDataEventResult
+    {
+        public static Result.EventResult status;
+    }
+}

@@ -1,0 +1,7 @@
+namespace GalreRo.SharedResources
+{
+    public static class GetStaticResources
+    {
+        public static string UserProjectName { get; set; }
+    }
+}
