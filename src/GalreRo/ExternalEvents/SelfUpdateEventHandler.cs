@@ -4,7 +4,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using GalreRo.Constants;
 using GalreRo.Error;
-using GalreRo.Events;
 using GalreRo.ExternalEvents.Result;
 using GalreRo.Models;
 using GalreRo.RevitDBManager.Interfaces;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using GalreRo.Constants;
 using GalreRo.Error;
-using GalreRo.Events;
 using GalreRo.ExternalEvents.Result;
 using GalreRo.Models;
 using GalreRo.RevitDBManager.Interfaces;

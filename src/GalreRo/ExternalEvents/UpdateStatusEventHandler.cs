@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using GalreRo.Constants;
-using GalreRo.Events;
 using GalreRo.Error;
 using GalreRo.ExternalEvents.Result;
 using GalreRo.Models;

@@ -1,11 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using GalreRo.AssemblyManager;
 using GalreRo.Collector;
 using GalreRo.Constants;
 using GalreRo.ExternalEvents.Result;
 using GalreRo.Importers.Interfaces;
-using GalreRo.Manager;
 using GalreRo.Models;
 using GalreRo.RevitDBManager;
 using GalreRo.RevitDBManager.Interfaces;

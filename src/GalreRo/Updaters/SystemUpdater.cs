@@ -1,17 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using GalreRo.Constants;
-using GalreRo.CopyPaste;
 using GalreRo.ExternalEvents.Result;
-using GalreRo.Managers.CompoundStructure.Interfaces;
-using GalreRo.Managers.ElementCollector;
-using GalreRo.Managers.Materials;
-using GalreRo.Managers.MaterialsManager;
-using GalreRo.Managers.Product;
-using GalreRo.Managers.StructureParser;
-using GalreRo.Managers.System;
-using GalreRo.Managers.Updated;
-using GalreRo.Managers.WallFinishes;
 using GalreRo.Models;
 using System;
 using System.Collections.Generic;

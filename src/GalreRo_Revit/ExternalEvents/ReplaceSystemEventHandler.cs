@@ -3,7 +3,6 @@ using Autodesk.Revit.UI;
 using GalreRo.Collector.Interfaces;
 using GalreRo.Constants;
 using GalreRo.ExternalEvents.Result;
-using GalreRo.Handlers;
 using GalreRo.Importers;
 using GalreRo.RevitDBManager;
 using GalreRo.RevitDBManager.Interfaces;
