@@ -5,6 +5,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+namespace Autodesk.Revit.Exceptions
+{
+    public class ArgumentOutOfRangeException : ArgumentException
+    {
+        public ArgumentOutOfRangeException(string message) : base(message) { }
+    }
+
+    public class ArgumentsInconsistentException : ArgumentException
+    {
+        public ArgumentsInconsistentException(string message) : base(message) { }
+    }
+}
+
 namespace Autodesk.Revit.DB
 {
     // ---- host types and their layers ----
@@ -13,7 +26,7 @@ namespace Autodesk.Revit.DB
 
     public enum ShellLayerType { Exterior = 0, Interior = 1 }
 
-    public enum CompoundStructureError { InvalidLayerWidth, InvalidMembraneWidth, InvalidShellLayers, InvalidStructuralMaterialIndex, InvalidVariableLayer, NoLayers, InvalidMaterialId }
+    public enum CompoundStructureError { BadShellOrder = 0, CoreTooThin = 1, MembraneTooThick = 3, NonmembraneTooThin = 4, BadShellsStructure = 5, VarThickLayerCantBeZero = 14, InvalidMaterialId = 15 }
 
     public class CompoundStructureLayer
     {
@@ -38,7 +51,7 @@ namespace Autodesk.Revit.DB
     public class CompoundStructure : ICloneable
     {
         /// <summary>The thinnest layer Revit accepts (1/256 ft).</summary>
-        public static double MinimumLayerThickness => 1.0 / 256;
+        public static double GetMinimumLayerThickness() => 1.0 / 256;
 
         List<CompoundStructureLayer> layers = new List<CompoundStructureLayer>();
         readonly int[] shellLayers = new int[2];
@@ -52,8 +65,30 @@ namespace Autodesk.Revit.DB
         }
 
         public int LayerCount => layers.Count;
-        public int StructuralMaterialIndex { get; set; } = -1;
-        public int VariableLayerIndex { get; set; } = -1;
+        int structuralMaterialIndex = -1, variableLayerIndex = -1;
+
+        /// <summary>-1 for none; a membrane, having no thickness, cannot carry the structural material.</summary>
+        public int StructuralMaterialIndex
+        {
+            get => structuralMaterialIndex;
+            set => structuralMaterialIndex = CheckLayerIndex(value, "cannot define the structural material properties of the type");
+        }
+
+        /// <summary>-1 for none; a membrane cannot be the variable layer.</summary>
+        public int VariableLayerIndex
+        {
+            get => variableLayerIndex;
+            set => variableLayerIndex = CheckLayerIndex(value, "cannot be set to a variable layer");
+        }
+
+        int CheckLayerIndex(int index, string what)
+        {
+            if (index < -1 || index >= layers.Count)
+                throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException("The layer index is invalid.");
+            if (index >= 0 && layers[index].Function == MaterialFunctionAssignment.Membrane)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The specified layer " + what + ".");
+            return index;
+        }
         public bool IsVerticallyCompound => false;
 
         public IList<CompoundStructureLayer> GetLayers() => layers.Select(l => l.Copy()).ToList();
@@ -63,7 +98,7 @@ namespace Autodesk.Revit.DB
             this.layers = layers.Select(l => l.Copy()).ToList();
             for (int i = 0; i < this.layers.Count; i++) this.layers[i].LayerId = i;
             shellLayers[0] = shellLayers[1] = 0;
-            StructuralMaterialIndex = VariableLayerIndex = -1;
+            structuralMaterialIndex = variableLayerIndex = -1;
             wrapping.Clear();
         }
 
@@ -76,8 +111,13 @@ namespace Autodesk.Revit.DB
         public void SetLayerFunction(int layerIdx, MaterialFunctionAssignment function) => layers[layerIdx].Function = function;
         public bool ParticipatesInWrapping(int layerIdx) => wrapping.Contains(layerIdx);
 
+        /// <summary>Only shell layers wrap.</summary>
         public void SetParticipatesInWrapping(int layerIdx, bool participatesInWrapping)
         {
+            if (layerIdx < 0 || layerIdx >= layers.Count)
+                throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException("The layer index is out of range.");
+            if (IsCoreLayer(layerIdx))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The wrapping of the layer is not valid.");
             if (participatesInWrapping) wrapping.Add(layerIdx); else wrapping.Remove(layerIdx);
         }
 
@@ -85,10 +125,14 @@ namespace Autodesk.Revit.DB
 
         public void SetNumberOfShellLayers(ShellLayerType shellLayerType, int numLayers)
         {
-            if (numLayers < 0 || numLayers > layers.Count)
-                throw new Autodesk.Revit.Exceptions.ArgumentException("numLayers is out of range.");
+            if (numLayers < 0)
+                throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException("Number of shell layers is negative.");
+            if (numLayers + shellLayers[1 - (int)shellLayerType] >= layers.Count)
+                throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("Too many shell layers: there must be at least one core layer.");
             shellLayers[(int)shellLayerType] = numLayers;
         }
+
+        public bool IsCoreLayer(int layerIdx) => layerIdx >= GetFirstCoreLayerIndex() && layerIdx <= GetLastCoreLayerIndex();
 
         public int GetFirstCoreLayerIndex() => shellLayers[0];
         public int GetLastCoreLayerIndex() => layers.Count - 1 - shellLayers[1];
@@ -96,33 +140,43 @@ namespace Autodesk.Revit.DB
             => shellLayerType == ShellLayerType.Exterior ? GetFirstCoreLayerIndex() : GetLastCoreLayerIndex();
 
         /// <summary>
-        /// Checks the layers as Revit does: non-membrane layers at least the minimum thickness,
-        /// membranes without thickness, a core of at least one layer, the structural and variable
-        /// layers inside it, and materials that exist in the document.
+        /// Checks the layers as Revit does: a membrane has no thickness, any other layer at least the
+        /// minimum; the core holds no membrane and has a thickness; going out from the core to either
+        /// face the function priorities (Structure 1 to Finish 2 5) do not rise again; the variable layer
+        /// has a thickness; the materials exist in the document. General errors are keyed -1.
         /// </summary>
         public bool IsValid(Document doc, out IDictionary<int, CompoundStructureError> errMap, out IDictionary<int, int> twoLayerErrorsMap)
         {
             errMap = new Dictionary<int, CompoundStructureError>();
             twoLayerErrorsMap = new Dictionary<int, int>();
-            if (layers.Count == 0)
+            int first = GetFirstCoreLayerIndex(), last = GetLastCoreLayerIndex();
+            if (first > last)
             {
-                errMap[-1] = CompoundStructureError.NoLayers;
+                errMap[-1] = first + shellLayers[1] > layers.Count ? CompoundStructureError.BadShellsStructure : CompoundStructureError.CoreTooThin;
                 return false;
             }
             for (int i = 0; i < layers.Count; i++)
             {
                 var layer = layers[i];
-                if (layer.Function == MaterialFunctionAssignment.Membrane ? layer.Width != 0 : layer.Width < MinimumLayerThickness)
-                    errMap[i] = layer.Function == MaterialFunctionAssignment.Membrane ? CompoundStructureError.InvalidMembraneWidth : CompoundStructureError.InvalidLayerWidth;
+                bool membrane = layer.Function == MaterialFunctionAssignment.Membrane;
+                if (membrane ? layer.Width != 0 : layer.Width < GetMinimumLayerThickness() && layer.Function != MaterialFunctionAssignment.StructuralDeck)
+                    errMap[i] = membrane ? CompoundStructureError.MembraneTooThick : CompoundStructureError.NonmembraneTooThin;
+                else if (membrane && i >= first && i <= last)
+                    errMap[i] = CompoundStructureError.CoreTooThin;
                 else if (layer.MaterialId != ElementId.InvalidElementId && !(doc.GetElement(layer.MaterialId) is Material))
                     errMap[i] = CompoundStructureError.InvalidMaterialId;
             }
-            int first = GetFirstCoreLayerIndex(), last = GetLastCoreLayerIndex();
-            if (first > last) errMap[first] = CompoundStructureError.InvalidShellLayers;
-            if (StructuralMaterialIndex != -1 && (StructuralMaterialIndex < first || StructuralMaterialIndex > last))
-                errMap[StructuralMaterialIndex] = CompoundStructureError.InvalidStructuralMaterialIndex;
-            if (VariableLayerIndex != -1 && (VariableLayerIndex >= layers.Count || layers[VariableLayerIndex].Function == MaterialFunctionAssignment.Membrane))
-                errMap[VariableLayerIndex] = CompoundStructureError.InvalidVariableLayer;
+            foreach (var shell in new[] { Enumerable.Range(0, first).Reverse(), Enumerable.Range(last + 1, layers.Count - 1 - last) })
+            {
+                int priority = 0;
+                foreach (int i in shell.Where(i => (int)layers[i].Function >= 1 && (int)layers[i].Function <= 5))
+                {
+                    if ((int)layers[i].Function < priority) errMap[i] = CompoundStructureError.BadShellOrder;
+                    priority = Math.Max(priority, (int)layers[i].Function);
+                }
+            }
+            if (variableLayerIndex >= 0 && layers[variableLayerIndex].Width == 0)
+                errMap[variableLayerIndex] = CompoundStructureError.VarThickLayerCantBeZero;
             return errMap.Count == 0;
         }
 
@@ -132,8 +186,8 @@ namespace Autodesk.Revit.DB
             copy.layers = layers.Select(l => l.Copy()).ToList();
             copy.shellLayers[0] = shellLayers[0];
             copy.shellLayers[1] = shellLayers[1];
-            copy.StructuralMaterialIndex = StructuralMaterialIndex;
-            copy.VariableLayerIndex = VariableLayerIndex;
+            copy.structuralMaterialIndex = structuralMaterialIndex;
+            copy.variableLayerIndex = variableLayerIndex;
             copy.wrapping.UnionWith(wrapping);
             return copy;
         }
