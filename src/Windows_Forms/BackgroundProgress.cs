@@ -18,6 +18,7 @@ namespace GalreRo.Windows_Forms
         private Label label;
         private int count;
         private int steps;
+        private bool counted;
         private bool closeRequested;
         private bool closed;
 
@@ -99,6 +100,7 @@ namespace GalreRo.Windows_Forms
             lock (sync)
             {
                 count = value;
+                counted = true;
             }
             PostUpdate();
         }
@@ -154,7 +156,7 @@ namespace GalreRo.Windows_Forms
                 }
                 currentCount = count;
                 currentSteps = steps;
-                close = closeRequested || (currentCount > 0 && currentSteps >= currentCount);
+                close = closeRequested || (counted && currentSteps >= currentCount);
             }
             progressBar.Maximum = Math.Max(currentCount, 1);
             progressBar.Value = Math.Min(currentSteps, progressBar.Maximum);

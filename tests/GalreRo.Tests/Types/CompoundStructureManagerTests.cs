@@ -1,12 +1,10 @@
 using Autodesk.Revit.DB;
+using GalreRo.Collector;
 using GalreRo.Models;
 using GalreRo.RevitDBManager;
-using GalreRo.RevitDBManager.Interfaces;
 using RevitStandIn;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Xunit;
 
 namespace GalreRo.Tests.Types
@@ -20,22 +18,10 @@ namespace GalreRo.Tests.Types
         public CompoundStructureManagerTests()
         {
             doc = session.NewProject();
-            manager = new CompoundStructureManager((IMaterialsManager)new MaterialsByName(doc).GetTransparentProxy());
+            var materialsManager = new MaterialsManager();
+            materialsManager.SetDependencies(session.UIApplication, null, new ElementCollector());
+            manager = new CompoundStructureManager(materialsManager);
             manager.SetRevitDocument(session.UIApplication);
-        }
-
-        /// <summary>A materials manager whose Find looks the material up by name, the only member the manager calls.</summary>
-        class MaterialsByName : RealProxy
-        {
-            readonly Document doc;
-            public MaterialsByName(Document doc) : base(typeof(IMaterialsManager)) { this.doc = doc; }
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                Assert.Equal("Find", call.MethodName);
-                var material = new FilteredElementCollector(doc).OfClass(typeof(Material)).FirstOrDefault(m => m.Name == (string)call.Args[0]);
-                return new ReturnMessage(material, null, 0, call.LogicalCallContext, call);
-            }
         }
 
         static LayerTab Layer(string type, double mm, string material = null, bool core = false, bool wrapped = false)
