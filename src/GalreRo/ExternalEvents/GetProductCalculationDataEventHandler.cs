@@ -33,6 +33,9 @@ namespace GalreRo.ExternalEvents
 
                 try
                 {
+                    listElementCategories = new Collector.ElementCollector().GetUsedElements(activeDocument);
+                    var prBar = new Windows_Forms.BackgroundProgress();
+                    calculationInfo = _productCalculationData.Calculate(app, listElementCategories, ref prBar);
                     calculationInfo = calculationInfo.GroupBy(x => x.name).Select(x => x.First()).ToList();
                     var jsonResult = JsonConvert.SerializeObject(calculationInfo);
                     eventResult.Calculation_Info = jsonResult;

@@ -72,6 +72,7 @@ namespace GalreRo.ExternalEvents
                 result.FE_Show_Erorr_Message = false;
                 GetCalculationDataEventResult.status = result;
 
+                prBar.DisposeForm();
                 if (th.IsAlive)
                 {
                     th.Join();
@@ -138,6 +139,7 @@ namespace GalreRo.ExternalEvents
                     ErrorLogs.WriteErrorLogFile(result.Operation_Type, result.Product_Type, result.Product_Name, result.Product_ID, ex.Message.ToString(), ex.StackTrace.ToString());
                     tg.RollBack();
                     ItemsInUseEventResult.status = result;
+                    prBar.DisposeForm();
                     if (th.IsAlive)
                     {
                         th.Join();
