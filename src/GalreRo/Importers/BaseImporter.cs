@@ -58,7 +58,7 @@ namespace GalreRo.Importers
             _typeSharedParameterManager.SetRevitDependecies(app);
             _materialImporter.SetRevitDependecies(app, _typeSharedParameterManager, _elementCollector);
             _mapping = new Mapping();
-            _typesManager = new TypesManager();
+            this._typesManager = new TypesManager();
         }
 
         /// <summary>
