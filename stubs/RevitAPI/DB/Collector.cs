@@ -9,7 +9,6 @@ namespace Autodesk.Revit.DB
     public abstract class ElementFilter : IDisposable
     {
         internal abstract bool Passes(Element element);
-        public bool PassesFilter(Element element) => Passes(element);
         public void Dispose() { }
     }
 
@@ -84,8 +83,6 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
         public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => WherePasses(new ElementCategoryFilter((BuiltInCategory)categoryId.Value));
-        public FilteredElementCollector WhereElementIsElementType() => WherePasses(new ElementIsElementTypeFilter());
         public FilteredElementCollector WhereElementIsNotElementType() => WherePasses(new ElementIsElementTypeFilter(true));
 
         public FilteredElementCollector WherePasses(ElementFilter filter)
@@ -95,10 +92,6 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<Element> ToElements() => this.ToList();
-        public ICollection<ElementId> ToElementIds() => this.Select(e => e.Id).ToList();
-        public Element FirstElement() => this.FirstOrDefault();
-        public ElementId FirstElementId() => FirstElement()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => this.Count();
 
         public IEnumerator<Element> GetEnumerator()
             => document.elements.Values.Where(e => filters.All(f => f.Passes(e))).ToList().GetEnumerator();

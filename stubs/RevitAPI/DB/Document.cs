@@ -106,8 +106,6 @@ namespace Autodesk.Revit.DB
         internal void PushGroup() => groupMarks.Push(journal.Count);
 
         internal int PopGroup() => groupMarks.Pop();
-
-        internal bool HasOpenGroup => groupMarks.Count > 0;
     }
 
     public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
@@ -125,7 +123,6 @@ namespace Autodesk.Revit.DB
 
         public string Name { get; set; }
         public string GetName() => Name;
-        public void SetName(string name) => Name = name;
         public TransactionStatus GetStatus() => status;
         public bool HasStarted() => status != TransactionStatus.Uninitialized;
         public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
@@ -150,7 +147,7 @@ namespace Autodesk.Revit.DB
             RequireStarted();
             if (posted.Count > 0 && options.Preprocessor != null)
             {
-                var accessor = new FailuresAccessor(document, posted);
+                var accessor = new FailuresAccessor(posted);
                 options.Preprocessor.PreprocessFailures(accessor);
             }
             foreach (var warning in posted)
@@ -197,7 +194,6 @@ namespace Autodesk.Revit.DB
         public TransactionGroup(Document document) : this(document, "") { }
 
         public string Name { get; set; }
-        public bool IsFailureHandlingForcedModal { get; set; }
         public TransactionStatus GetStatus() => status;
         public bool HasStarted() => status != TransactionStatus.Uninitialized;
         public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
@@ -267,9 +263,6 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
-        public IFailuresPreprocessor GetFailuresPreprocessor() => Preprocessor;
-        public bool GetClearAfterRollback() => true;
-        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) => this;
     }
 
     public class FailureMessage
@@ -299,14 +292,10 @@ namespace Autodesk.Revit.DB
     {
         readonly List<FailureMessage> posted;
 
-        internal FailuresAccessor(Document document, List<FailureMessage> posted)
+        internal FailuresAccessor(List<FailureMessage> posted)
         {
             this.posted = posted;
-            Document = document;
         }
-
-        public Document GetDocument() => Document;
-        Document Document { get; }
 
         public IList<FailureMessageAccessor> GetFailureMessages() => posted.Select(m => new FailureMessageAccessor(m)).ToList();
 
@@ -317,6 +306,5 @@ namespace Autodesk.Revit.DB
             posted.Remove(failure.Message);
         }
 
-        public void DeleteAllWarnings() => posted.RemoveAll(m => m.Severity == FailureSeverity.Warning);
     }
 }

@@ -126,7 +126,6 @@ namespace Autodesk.Revit.DB
         public BuiltInCategory BuiltInCategory { get; private set; }
         public bool HasMaterialQuantities { get; private set; }
         public CategoryType CategoryType { get; private set; }
-        public bool AllowsBoundParameters => true;
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => Get(categoryId);
 
@@ -153,7 +152,6 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Category> items = new List<Category>();
         public bool Insert(Category item) { if (Contains(item)) return false; items.Add(item); return true; }
-        public bool Erase(Category item) => items.Remove(item);
         public bool Contains(Category item) => items.Any(c => c.Id == item.Id);
         public int Size => items.Count;
         public bool IsEmpty => items.Count == 0;
@@ -175,7 +173,6 @@ namespace Autodesk.Revit.DB
         public bool IsValidObject => Document != null && Document.elements.ContainsKey(Id.Value);
         public Category Category => Category.Get(CategoryId);
         internal virtual BuiltInCategory CategoryId => Get("Category", BuiltInCategory.INVALID);
-        public ElementId OwnerViewId => ElementId.InvalidElementId;
 
         public virtual string Name
         {

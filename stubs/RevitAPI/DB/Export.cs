@@ -21,14 +21,11 @@ namespace Autodesk.Revit.DB
     {
         internal ViewNode(ElementId viewId) { ViewId = viewId; }
         public ElementId ViewId { get; }
-        public int LevelOfDetail => 5;
     }
 
     public class InstanceNode : RenderNode
     {
-        internal InstanceNode(ElementId symbolId) { symbol = symbolId; }
-        readonly ElementId symbol;
-        public ElementId GetSymbolGeometryId() => symbol;
+        internal InstanceNode() { }
     }
 
     public class LinkNode : RenderNode { }
@@ -52,16 +49,11 @@ namespace Autodesk.Revit.DB
         public ElementId MaterialId { get; }
         public Color Color { get; }
         public double Transparency { get; }
-        public int Glossiness => 0;
-        public int Smoothness => 0;
-        public bool HasOverriddenAppearance => false;
         public bool IsValidObject => true;
     }
 
     public class PolymeshTopology
     {
-        public int NumberOfPoints => 0;
-        public int NumberOfFacets => 0;
     }
 
     public class ExportOptions
@@ -102,7 +94,6 @@ namespace Autodesk.Revit.DB
         }
 
         public bool IncludeGeometricObjects { get; set; } = true;
-        public bool ShouldStopOnError { get; set; } = true;
 
         public void Export(View view) => Export(new List<ElementId> { view.Id });
 
@@ -120,7 +111,7 @@ namespace Autodesk.Revit.DB
                     if (context.IsCanceled()) break;
                     if (context.OnElementBegin(element.Id) == RenderNodeAction.Proceed)
                     {
-                        InstanceNode instance = element is FamilyInstance ? new InstanceNode(element.GetTypeId()) : null;
+                        InstanceNode instance = element is FamilyInstance ? new InstanceNode() : null;
                         if (instance == null || context.OnInstanceBegin(instance) == RenderNodeAction.Proceed)
                         {
                             foreach (var materialId in MaterialsOf(element))
@@ -148,12 +139,11 @@ namespace Autodesk.Revit.DB
 
     public class IFCExportOptions
     {
-        readonly Dictionary<string, string> options = new Dictionary<string, string>();
+        internal readonly Dictionary<string, string> options = new Dictionary<string, string>();
         public ElementId FilterViewId { get; set; } = ElementId.InvalidElementId;
         public bool ExportBaseQuantities { get; set; }
         public string FileVersion { get; set; } = "IFC2x3CV2";
         public void AddOption(string name, string value) => options[name] = value;
-        internal IReadOnlyDictionary<string, string> Options => options;
     }
 
     public partial class Document
@@ -167,6 +157,8 @@ namespace Autodesk.Revit.DB
             text.AppendLine("HEADER;");
             text.AppendLine($"FILE_NAME('{name}.ifc','{DateTime.UtcNow:yyyy-MM-ddTHH:mm:ss}',('Revit stand-in'));");
             text.AppendLine($"FILE_SCHEMA(('{options.FileVersion}'));");
+            foreach (var option in options.options)
+                text.AppendLine($"/* {option.Key}={option.Value} */");
             text.AppendLine("ENDSEC;");
             text.AppendLine("DATA;");
             var shown = options.FilterViewId != ElementId.InvalidElementId && GetElement(options.FilterViewId) is View

@@ -21,7 +21,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal FieldBuilder(Field field) { Field = field; }
         internal Field Field { get; }
         public FieldBuilder SetDocumentation(string documentation) => this;
-        public FieldBuilder SetSpec(ForgeTypeId specTypeId) => this;
     }
 
     public class SchemaBuilder
@@ -41,7 +40,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public SchemaBuilder SetReadAccessLevel(AccessLevel readAccessLevel) => this;
         public SchemaBuilder SetWriteAccessLevel(AccessLevel writeAccessLevel) => this;
-        public SchemaBuilder SetVendorId(string vendorId) => this;
         public SchemaBuilder SetDocumentation(string documentation) => this;
 
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
@@ -60,7 +58,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return schema;
         }
 
-        public static bool GUIDIsValid(Guid guid) => guid != Guid.Empty;
 
         public static bool AcceptableName(string name)
             => !string.IsNullOrEmpty(name) && (char.IsLetter(name[0]) || name[0] == '_') && name.All(c => char.IsLetterOrDigit(c) || c == '_');
@@ -80,7 +77,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Guid GUID { get; }
         public string SchemaName { get; }
-        public IList<Field> ListFields() => fields.ToList();
         public Field GetField(string fieldName) => fields.FirstOrDefault(f => f.FieldName == fieldName);
 
         public static Schema Lookup(Guid guid) { lock (session) return session.FirstOrDefault(s => s.GUID == guid); }
@@ -144,16 +140,6 @@ namespace Autodesk.Revit.DB
         {
             if (!entity.IsValid()) throw new Autodesk.Revit.Exceptions.ArgumentException("The entity is not valid.");
             Set("entity:" + entity.SchemaGUID, entity.Copy());
-        }
-
-        public bool DeleteEntity(Schema schema)
-        {
-            if (!bag.ContainsKey("entity:" + schema.GUID)) return false;
-            Document?.RequireModifiable();
-            var old = bag["entity:" + schema.GUID];
-            bag.Remove("entity:" + schema.GUID);
-            Document?.Journal(() => bag["entity:" + schema.GUID] = old);
-            return true;
         }
 
         public IList<Guid> GetEntitySchemaGuids()

@@ -44,9 +44,6 @@ namespace Autodesk.Revit.DB
         public string Name { get; set; }
         public FillPatternTarget Target { get; set; }
         public FillPatternHostOrientation HostOrientation { get; set; }
-        public bool IsSolidFill => grids.Count == 0;
-        public int GridCount => grids.Count;
-        public IList<FillGrid> GetFillGrids() => grids.ToList();
         public FillGrid GetFillGrid(int index) => grids[index];
         public void SetFillGrids(IList<FillGrid> fillGrids) => grids = fillGrids.ToList();
     }
@@ -63,11 +60,7 @@ namespace Autodesk.Revit.DB
             return document.AddElement(element);
         }
 
-        public static FillPatternElement GetFillPatternElementByName(Document document, FillPatternTarget target, string name)
-            => document.elements.Values.OfType<FillPatternElement>().FirstOrDefault(e => e.Name == name && e.GetFillPattern().Target == target);
-
         public FillPattern GetFillPattern() => Get<FillPattern>("FillPattern");
-        public void SetFillPattern(FillPattern fillPattern) => Set("FillPattern", fillPattern);
     }
 }
 

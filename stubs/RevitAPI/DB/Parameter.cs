@@ -56,7 +56,6 @@ namespace Autodesk.Revit.DB
     public static class GroupTypeId
     {
         public static ForgeTypeId Data { get; } = new ForgeTypeId("autodesk.parameter.group:data-1.0.0");
-        public static ForgeTypeId IdentityData { get; } = new ForgeTypeId("autodesk.parameter.group:identityData-1.0.0");
     }
 
     public static class UnitTypeId
@@ -115,7 +114,6 @@ namespace Autodesk.Revit.DB
 
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unitTypeId) => value / Factor(unitTypeId);
 
-        public static bool IsUnit(ForgeTypeId forgeTypeId) => toInternal.ContainsKey(forgeTypeId);
 
         static double Factor(ForgeTypeId unit)
             => toInternal.TryGetValue(unit, out var f) ? f : throw new Autodesk.Revit.Exceptions.ArgumentException("unitTypeId is not a valid unit.");
@@ -190,7 +188,6 @@ namespace Autodesk.Revit.DB
         public string Name { get; protected set; }
         internal ForgeTypeId DataType { get; set; }
         public ForgeTypeId GetDataType() => DataType;
-        public virtual ForgeTypeId GetGroupTypeId() => GroupTypeId.Data;
 
         internal StorageType StorageType
             => DataType == SpecTypeId.String.Text || DataType == SpecTypeId.String.Url ? StorageType.String
@@ -249,7 +246,6 @@ namespace Autodesk.Revit.DB
         public Definition Definition { get; }
         public StorageType StorageType => Definition.StorageType;
         public bool IsReadOnly => Definition.ReadOnly;
-        public bool IsShared => Definition is ExternalDefinition;
         public Guid GUID => Definition is ExternalDefinition e ? e.GUID : throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter is not shared.");
         public bool UserModifiable => !(Definition is ExternalDefinition e) || e.UserModifiable;
         public bool HasValue => Element.bag.ContainsKey(BagKey);
@@ -262,7 +258,6 @@ namespace Autodesk.Revit.DB
         public string AsString() => StorageType == StorageType.String ? (string)Value : null;
         public double AsDouble() => StorageType == StorageType.Double && Value != null ? (double)Value : 0;
         public int AsInteger() => StorageType == StorageType.Integer && Value != null ? (int)Value : 0;
-        public ElementId AsElementId() => StorageType == StorageType.ElementId && Value != null ? (ElementId)Value : ElementId.InvalidElementId;
 
         public string AsValueString()
         {
@@ -405,7 +400,6 @@ namespace Autodesk.Revit.DB
             Document?.Journal(() => items.RemoveRange(count, items.Count - count));
         }
 
-        public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(items);
 
         public IEnumerator<Binding> GetEnumerator() => items.Select(i => i.Value).GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

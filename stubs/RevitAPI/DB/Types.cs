@@ -43,7 +43,6 @@ namespace Autodesk.Revit.DB
         public MaterialFunctionAssignment Function { get; set; }
         public ElementId MaterialId { get; set; }
         public int LayerId { get; internal set; }
-        public bool LayerCapFlag { get; set; } = true;
 
         internal CompoundStructureLayer Copy() => (CompoundStructureLayer)MemberwiseClone();
     }
@@ -64,7 +63,6 @@ namespace Autodesk.Revit.DB
             return structure;
         }
 
-        public int LayerCount => layers.Count;
         int structuralMaterialIndex = -1, variableLayerIndex = -1;
 
         /// <summary>-1 for none; a membrane, having no thickness, cannot carry the structural material.</summary>
@@ -89,7 +87,6 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The specified layer " + what + ".");
             return index;
         }
-        public bool IsVerticallyCompound => false;
 
         public IList<CompoundStructureLayer> GetLayers() => layers.Select(l => l.Copy()).ToList();
 
@@ -103,12 +100,8 @@ namespace Autodesk.Revit.DB
         }
 
         public double GetWidth() => layers.Sum(l => l.Width);
-        public double GetLayerWidth(int layerIdx) => layers[layerIdx].Width;
-        public void SetLayerWidth(int layerIdx, double width) => layers[layerIdx].Width = width;
         public ElementId GetMaterialId(int layerIdx) => layers[layerIdx].MaterialId;
-        public void SetMaterialId(int layerIdx, ElementId materialId) => layers[layerIdx].MaterialId = materialId;
         public MaterialFunctionAssignment GetLayerFunction(int layerIdx) => layers[layerIdx].Function;
-        public void SetLayerFunction(int layerIdx, MaterialFunctionAssignment function) => layers[layerIdx].Function = function;
         public bool ParticipatesInWrapping(int layerIdx) => wrapping.Contains(layerIdx);
 
         /// <summary>Only shell layers wrap.</summary>
@@ -136,8 +129,6 @@ namespace Autodesk.Revit.DB
 
         public int GetFirstCoreLayerIndex() => shellLayers[0];
         public int GetLastCoreLayerIndex() => layers.Count - 1 - shellLayers[1];
-        public int GetCoreBoundaryLayerIndex(ShellLayerType shellLayerType)
-            => shellLayerType == ShellLayerType.Exterior ? GetFirstCoreLayerIndex() : GetLastCoreLayerIndex();
 
         /// <summary>
         /// Checks the layers as Revit does: a membrane has no thickness, any other layer at least the
@@ -233,7 +224,6 @@ namespace Autodesk.Revit.DB
 
     public class FloorType : HostObjAttributes
     {
-        public bool IsFoundationSlab => CategoryId == BuiltInCategory.OST_StructuralFoundation;
         internal override IEnumerable<BuiltInParameter> BuiltInParameters => TypeParameters.Append(BuiltInParameter.FUNCTION_PARAM);
     }
 
@@ -308,7 +298,6 @@ namespace Autodesk.Revit.DB
     {
         public ElementId FamilyCategoryId => new ElementId(Get("FamilyCategory", BuiltInCategory.OST_GenericModel));
         public Category FamilyCategory => Category.Get((BuiltInCategory)FamilyCategoryId.Value);
-        public bool IsEditable => true;
 
         public ISet<ElementId> GetFamilySymbolIds()
             => new SortedSet<ElementId>(Document.elements.Values.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
@@ -321,7 +310,6 @@ namespace Autodesk.Revit.DB
         public Family Family => Document.GetElement(Get("Family", ElementId.InvalidElementId)) as Family;
         public override string FamilyName => Family?.Name ?? "";
         public bool IsActive => true;
-        public void Activate() { }
         internal override BuiltInCategory CategoryId => Family?.FamilyCategory?.BuiltInCategory ?? BuiltInCategory.INVALID;
         internal override bool NameClashes(Element other) => other is FamilySymbol s && s.Family == Family;
         internal override IEnumerable<BuiltInParameter> BuiltInParameters => HostObjAttributes.TypeParameters;
@@ -341,13 +329,11 @@ namespace Autodesk.Revit.DB
     public class View : Element
     {
         public ViewType ViewType => this is View3D ? ViewType.ThreeD : ViewType.FloorPlan;
-        public bool IsTemplate => false;
         internal override BuiltInCategory CategoryId => BuiltInCategory.OST_Views;
     }
 
     public class View3D : View
     {
-        public bool IsPerspective => false;
 
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
@@ -371,7 +357,6 @@ namespace Autodesk.Revit.DB
         public byte Green { get; }
         public byte Blue { get; }
         public bool IsValid => true;
-        public static Color InvalidColorValue => null;
     }
 
     public partial class Material : Element

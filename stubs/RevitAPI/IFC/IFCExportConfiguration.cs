@@ -18,8 +18,6 @@ namespace BIM.IFC.Export.UI
 
         public static IFCExportConfiguration GetInSession() => new IFCExportConfiguration();
 
-        public static IFCExportConfiguration CreateDefaultConfiguration() => new IFCExportConfiguration { Name = "Default" };
-
         /// <summary>Writes the configuration into the export options for the given view.</summary>
         public void UpdateOptions(IFCExportOptions options, ElementId filterViewId)
         {

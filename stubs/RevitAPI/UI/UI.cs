@@ -83,7 +83,6 @@ namespace Autodesk.Revit.UI
         public static ExternalEvent Create(IExternalEventHandler handler)
             => new ExternalEvent(handler ?? throw new ArgumentNullException(nameof(handler)));
 
-        public bool IsPending => false;
 
         public ExternalEventRequest Raise()
         {
