@@ -16,7 +16,7 @@ namespace GalreRo.Tests.Handlers
     /// <summary>Each job through the handlers that App.OnStartup creates, raised as the front end raises them.</summary>
     public class HandlerTests : IDisposable
     {
-        static readonly string Root = FindRoot();
+        internal static readonly string Root = FindRoot();
         readonly Session session = new Session();
         readonly Document doc;
         readonly BackendServer backend = new BackendServer();

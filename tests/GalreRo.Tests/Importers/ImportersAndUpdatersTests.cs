@@ -20,7 +20,7 @@ namespace GalreRo.Tests.Importers
 {
     public class ImportersAndUpdatersTests : IDisposable
     {
-        static readonly string Root = FindRoot();
+        static readonly string Root = Handlers.HandlerTests.Root;
         readonly BackendServer backend = new BackendServer();
         Session session;
         Document doc;
@@ -32,13 +32,6 @@ namespace GalreRo.Tests.Importers
         }
 
         public void Dispose() => backend.Stop();
-
-        static string FindRoot()
-        {
-            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(folder.FullName, "GalreRo.sln"))) folder = folder.Parent;
-            return folder.FullName;
-        }
 
         void Open(Session newSession)
         {
