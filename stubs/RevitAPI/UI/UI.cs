@@ -24,7 +24,7 @@ namespace Autodesk.Revit.ApplicationServices
     {
         internal readonly List<Document> documents = new List<Document>();
 
-        public Application(LanguageType language = LanguageType.English_USA) { Language = language; }
+        internal Application(LanguageType language) { Language = language; }
 
         public string VersionNumber => "2025";
         public string VersionName => "Autodesk Revit 2025";
