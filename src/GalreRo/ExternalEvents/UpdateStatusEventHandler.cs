@@ -116,7 +116,7 @@ namespace GalreRo.ExternalEvents
                     }
                     else if (product.import_type.ToUpper() == Constants.Constants.RALING_TYPE)
                     {
-                        System.Type wall_type = _mapping.MappingElementTypeByString(product.system_type);
+                        System.Type wall_type = typeof(Autodesk.Revit.DB.Architecture.RailingType);
                         Element railing_element = _elementCollector.GetElementByGUUID(doc, wall_type, Constants.Constants.BIM_UUID, product.id) as Element;
                         if (railing_element != null)
                         {

@@ -105,9 +105,10 @@ namespace GalreRo.Tests.Handlers
         {
             Import("import-system.json");
             Import("import-material.json");
+            Import("import-railing.json");
             App.UpdateStatusHandler.UpdateStatusData = Data("update-status.json");
             App.UpdateStatusEvent.Raise();
-            Assert.Equal("[\"5f2c8a10-1b2c-4d3e-8f90-a1b2c3d4e5f6\"]", UpdateStatusEventResult.status.Update_Status_Elements);
+            Assert.Equal("[\"5f2c8a10-1b2c-4d3e-8f90-a1b2c3d4e5f6\",\"rl-steel\"]", UpdateStatusEventResult.status.Update_Status_Elements);
         }
 
         [Fact]
