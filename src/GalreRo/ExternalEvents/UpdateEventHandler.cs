@@ -95,7 +95,7 @@ namespace GalreRo.ExternalEvents
                     else if (response.import_type.ToUpper() == Constants.Constants.RALING_TYPE)
                     {
                         RailingTypeUpdater railingTypeUpdater = new RailingTypeUpdater(app, ImportData, response);
-                        status = railingTypeUpdater.Update(false);
+                        status = railingTypeUpdater.Update(sandboxProp);
                     }
 
                     if (!status.Status)

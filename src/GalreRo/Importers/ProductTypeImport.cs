@@ -98,23 +98,26 @@ namespace GalreRo.Importers
                 familyTypes = productType.family_types;
                 ElementType duplicatedFamilySymbol = null;
 
-                var familyLibraryDestPath = _httpRequest.FamilyDownloadProccess(revitDocument, productType.file_url, productType.file_name);
-                var doc = app.Application.OpenDocumentFile(familyLibraryDestPath);
+                if (productType.file_name != string.Empty && productType.file_name != null && productType.file_url != string.Empty && productType.file_url != null)
+                {
+                    var familyLibraryDestPath = _httpRequest.FamilyDownloadProccess(revitDocument, productType.file_url, productType.file_name);
+                    var doc = app.Application.OpenDocumentFile(familyLibraryDestPath);
 
-                try
-                {
-                    family = _typesManager.LoadFamilyTypes(
-                    doc,
-                    productType.file_name,
-                    isFamilyTypeDuplicated,
-                    eventRsults, sandboxProp);
-                    doc.Close(true);
-                }
-                catch(Exception ex)
-                {
-                    eventRsults.FE_Show_Erorr_Message = false;
-                    doc.Close(true);
-                    throw ex;
+                    try
+                    {
+                        family = _typesManager.LoadFamilyTypes(
+                        doc,
+                        productType.file_name,
+                        isFamilyTypeDuplicated,
+                        eventRsults, sandboxProp);
+                        doc.Close(true);
+                    }
+                    catch(Exception ex)
+                    {
+                        eventRsults.FE_Show_Erorr_Message = false;
+                        doc.Close(true);
+                        throw ex;
+                    }
                 }
 
                 if (family != null)

@@ -37,6 +37,12 @@ namespace GalreRo.Importers
                 .Where(e => e.FamilyName == systemDataForImport.system_type)
                 .FirstOrDefault();
 
+                if (Raling == null)
+                {
+                    // the railing family has another name on a localized install
+                    Raling = new FilteredElementCollector(revitDocument).OfClass(typeof(RailingType)).Cast<RailingType>().FirstOrDefault();
+                }
+
                 using (Transaction transaction = new Transaction(revitDocument, "Duplicate Raling"))
                 {
                     transaction.Start();

@@ -137,7 +137,6 @@ namespace GalreRo.Updaters
             List<ElementId> listOfTypeIds = _typesManager.GetListOfTypeIds(family);
             _typeSharedParameterManager.SetSchemaFields(family, productID, productLastUpdatedAt, productTypewithArticle);
             eventResult.Status = _typeSharedParameterManager.SetLoadableFamilyTypesParameters(listOfTypeIds, productForUpdate, attributes, productTypes);
-            eventResult.Status = true;
             return eventResult;
         }
     }

@@ -112,12 +112,12 @@ namespace GalreRo.Updaters
             var compoundStructure = _compoundStructureManager.CreateCompoundStructure(_systemDataForUpdate);
             var hostObjAttributes = revitDocument.GetElement(elementForUpdate.Id) as HostObjAttributes;
 
-            if (compoundStructure.IsValid(revitDocument, out var pair, out var capacity))
+            if (hostObjAttributes != null && compoundStructure.IsValid(revitDocument, out var pair, out var capacity))
             {
                 _compoundStructureManager.CreateSystemLayers(hostObjAttributes, compoundStructure);
             }
-            // tell the user that the system cannot be imported
-            else
+            // tell the user that the system cannot be imported (a wall foundation type has no layers)
+            else if (hostObjAttributes != null)
             {
                 TaskDialog.Show("Info", "The system cannot be imported! \r\nWe found problems in the SYSTEM layers.");
                 throw new ArgumentException("Compund Structure Invalide");

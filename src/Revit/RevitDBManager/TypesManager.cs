@@ -33,7 +33,7 @@ namespace GalreRo.RevitDBManager
 				return newType;
 			}
 			else
-				return GetExistingElementTypeByName(typeName);
+				return GetExistingElementTypeByName(typeName, classTypeOfTheElement, categoryOfTheType);
 		}
 
 		private bool TypeWithSpecifiedNameAndClassTypeExists(string nameOfTheType, Type classTypeOfTheElement, BuiltInCategory categoryOfTheType)
@@ -85,10 +85,10 @@ namespace GalreRo.RevitDBManager
 			return resultElement;
 		}
 
-		private Element GetExistingElementTypeByName(string name)
+		private Element GetExistingElementTypeByName(string name, Type classTypeOfTheElement, BuiltInCategory categoryOfTheType)
 		{
 			var elementsCollector = new FilteredElementCollector(revitDocument);
-			elementsCollector.OfClass(typeof(HostObjAttributes));
+			elementsCollector.OfClass(classTypeOfTheElement).OfCategory(categoryOfTheType);
 
 			var elements = elementsCollector.ToList();
 			foreach (var item in elements)

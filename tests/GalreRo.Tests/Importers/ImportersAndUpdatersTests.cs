@@ -118,15 +118,30 @@ namespace GalreRo.Tests.Importers
         }
 
         [Fact]
-        public void A_stair_type_is_made_from_the_German_family_of_its_system_type()
+        public void Stair_and_railing_types_are_made_from_the_German_families_of_their_system_types()
         {
             Open(new Session(LanguageType.German));
 
             Assert.True(Import(Data("import-stair.json")).Status);
+            Assert.True(Import(Data("import-railing.json")).Status);
 
             var stairType = Named<StairsType>("GR Concrete Stair");
             Assert.Equal("Ortbetontreppe", stairType.FamilyName);
             Assert.Equal("st-concrete", Value(stairType, C.BIM_UUID));
+            Assert.Equal("Geländer", Named<RailingType>("GR Steel Railing").FamilyName);
+        }
+
+        [Fact]
+        public void A_wall_foundation_type_is_imported_again_and_updated_without_layers()
+        {
+            string json = Data("import-system.json").Replace("\"system_type\": \"wall\"", "\"system_type\": \"foundation_wall\"");
+            Assert.True(Import(json).Status);
+            Assert.True(Import(json).Status);
+            Assert.True(Update(Newer(json)).Status);
+
+            var foundationType = Named<WallFoundationType>("GR Brick Wall 365");
+            Assert.Equal(BuiltInCategory.OST_StructuralFoundation, (BuiltInCategory)foundationType.Category.Id.Value);
+            Assert.Equal("1733940000", Value(foundationType, C.BIM_UPDATED_AT));
         }
 
         [Fact]
