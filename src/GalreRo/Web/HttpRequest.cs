@@ -39,7 +39,10 @@ namespace GalreRo.Web
         {
             Directory.CreateDirectory(Constants.Constants.DOWNLOAD_FOLEDER);
             string filePath = Path.Combine(Constants.Constants.DOWNLOAD_FOLEDER, name);
-            DownloadFile(address, filePath);
+            if (!DownloadFile(address, filePath))
+            {
+                throw new WebException("The family file could not be downloaded from " + address);
+            }
             return filePath;
         }
     }

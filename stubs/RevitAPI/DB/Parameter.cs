@@ -77,6 +77,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId KilogramsPerCubicMeter { get; } = new ForgeTypeId("autodesk.unit.unit:kilogramsPerCubicMeter-1.0.1");
         public static ForgeTypeId GrainsPerHourSquareFootInchMercury { get; } = new ForgeTypeId("autodesk.unit.unit:grainsPerHourSquareFootInchMercury-1.0.1");
         public static ForgeTypeId BritishThermalUnitsPerHourSquareFootDegreeFahrenheit { get; } = new ForgeTypeId("autodesk.unit.unit:britishThermalUnitsPerHourSquareFootDegreeFahrenheit-1.0.1");
+        public static ForgeTypeId BritishThermalUnitsPerHourFootDegreeFahrenheit { get; } = new ForgeTypeId("autodesk.unit.unit:britishThermalUnitsPerHourFootDegreeFahrenheit-1.0.1");
         public static ForgeTypeId BritishThermalUnitsPerPoundDegreeFahrenheit { get; } = new ForgeTypeId("autodesk.unit.unit:britishThermalUnitsPerPoundDegreeFahrenheit-1.0.1");
         public static ForgeTypeId WattsPerMeterKelvin { get; } = new ForgeTypeId("autodesk.unit.unit:wattsPerMeterKelvin-1.0.1");
         public static ForgeTypeId JoulesPerKilogramDegreeCelsius { get; } = new ForgeTypeId("autodesk.unit.unit:joulesPerKilogramDegreeCelsius-1.0.1");
@@ -105,6 +106,7 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.KilogramsPerCubicMeter, 0.028316846592 },
             { UnitTypeId.GrainsPerHourSquareFootInchMercury, 5.72135e-11 * 0.3048 },
             { UnitTypeId.BritishThermalUnitsPerHourSquareFootDegreeFahrenheit, 5.678263 },
+            { UnitTypeId.BritishThermalUnitsPerHourFootDegreeFahrenheit, 1.730735 / 0.3048 },
             { UnitTypeId.BritishThermalUnitsPerPoundDegreeFahrenheit, 4186.8 / 0.09290304 },
             { UnitTypeId.WattsPerMeterKelvin, 1 / 0.3048 },
             { UnitTypeId.JoulesPerKilogramDegreeCelsius, 1 / 0.09290304 },

@@ -7,23 +7,29 @@ using GalreRo.RevitDBManager;
 using RevitStandIn;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
 
 namespace GalreRo.Tests.Materials
 {
-    public class MaterialsManagerTests
+    /// <summary>On a machine whose culture writes decimal commas: the platform's numbers have decimal points.</summary>
+    public class MaterialsManagerTests : IDisposable
     {
         readonly Session session = new Session();
         readonly Document doc;
         readonly MaterialsManager manager = new MaterialsManager();
+        readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         public MaterialsManagerTests()
         {
             doc = session.NewProject();
             manager.SetDependencies(session.UIApplication, null, new ElementCollector());
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         }
+
+        public void Dispose() => CultureInfo.CurrentCulture = culture;
 
         T Change<T>(Func<T> change)
         {
@@ -121,7 +127,7 @@ namespace GalreRo.Tests.Materials
             oak.generic_appearance = new GenericMaterialAppearanceTab
             {
                 name = "Oak look", description = "Oiled oak", keywords = "wood", generic_colour = Rgba(200, 150, 100),
-                glossiness = "60", generic_image_fade = "50", highlights = "metalic", colour_tint = Rgba(255, 0, 0),
+                glossiness = "62.5", generic_image_fade = "50", highlights = "metalic", colour_tint = Rgba(255, 0, 0),
             };
             var vinyl = Article("Vinyl", "Plastic");
             vinyl.plastic_appearance = new PlasticMaterialAppearanceTab { name = "Vinyl look", colour = Rgba(0, 0, 255), type = "vinyl", finish = "glossy", amount_finish_bumps = "0.7" };
@@ -136,7 +142,7 @@ namespace GalreRo.Tests.Materials
             var generic = Appearance(materials[0]);
             Assert.Equal("Oak look", doc.GetElement(materials[0].AppearanceAssetId).Name);
             Assert.Equal("Oiled oak", ((AssetPropertyString)generic.FindByName("description")).Value);
-            Assert.Equal(0.6, ((AssetPropertyDouble)generic.FindByName("generic_glossiness")).Value, 9);
+            Assert.Equal(0.625, ((AssetPropertyDouble)generic.FindByName("generic_glossiness")).Value, 9);
             Assert.Equal(0.5, ((AssetPropertyDouble)generic.FindByName("generic_diffuse_image_fade")).Value, 9);
             Assert.True(((AssetPropertyBoolean)generic.FindByName("generic_is_metal")).Value);
             Assert.Equal(150, ((AssetPropertyDoubleArray4d)generic.FindByName("generic_diffuse")).GetValueAsColor().Green);
@@ -178,6 +184,17 @@ namespace GalreRo.Tests.Materials
                 texture = ((AssetPropertyString)bitmap.FindByName(UnifiedBitmap.UnifiedbitmapBitmap)).Value;
                 Assert.EndsWith("Oak_generic.png", texture);
                 Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(texture));
+
+                // an image that cannot be downloaded is not set
+                article.generic_appearance = new GenericMaterialAppearanceTab { name = "Pine look", glossiness = "0", generic_image_fade = "100", generic_image = backend.Address + "missing.png" };
+                var pine = Change(() =>
+                {
+                    var m = manager.Create("Pine");
+                    manager.SetMaterialAppearanceAssetData(session.UIApplication, m, article);
+                    return m;
+                });
+                bitmap = Appearance(pine).FindByName("generic_diffuse").GetSingleConnectedAsset();
+                Assert.DoesNotContain("Pine_generic", ((AssetPropertyString)bitmap.FindByName(UnifiedBitmap.UnifiedbitmapBitmap)).Value ?? "");
             }
             finally
             {

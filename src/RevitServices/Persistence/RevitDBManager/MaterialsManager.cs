@@ -281,7 +281,7 @@ namespace GalreRo.RevitDBManager
                 Parameter costParameter = material.get_Parameter(BuiltInParameter.ALL_MODEL_COST);
                 if (identityData.cost != null && identityData.cost != string.Empty)
                 {
-                    costParameter.Set(double.Parse(identityData.cost));
+                    costParameter.Set(double.Parse(identityData.cost, CultureInfo.InvariantCulture));
                 }
 
                 Parameter urlParameter = material.get_Parameter(BuiltInParameter.ALL_MODEL_URL);
@@ -573,7 +573,7 @@ namespace GalreRo.RevitDBManager
 
                         if (refraction != null & appearanceDate.refraction != null)
                         {
-                            refraction.Value = Convert.ToDouble(appearanceDate.refraction);
+                            refraction.Value = Convert.ToDouble(appearanceDate.refraction, CultureInfo.InvariantCulture);
                         }
 
                         AssetPropertyDoubleArray4d self_illum_filter_map = materialAssetToEdit.FindByName("generic_self_illum_filter_map") as AssetPropertyDoubleArray4d;
@@ -585,12 +585,12 @@ namespace GalreRo.RevitDBManager
                         }
                         if (luminance != null & genericDate.luminance != null)
                         {
-                            luminance.Value = Convert.ToDouble(genericDate.luminance);
+                            luminance.Value = Convert.ToDouble(genericDate.luminance, CultureInfo.InvariantCulture);
                         }
 
                         if (color_temperature != null & genericDate.color_temperature != null)
                         {
-                            color_temperature.Value = Convert.ToDouble(genericDate.color_temperature);
+                            color_temperature.Value = Convert.ToDouble(genericDate.color_temperature, CultureInfo.InvariantCulture);
                         }
 
                         AssetPropertyDouble bump_amount = materialAssetToEdit.FindByName("generic_bump_amount") as AssetPropertyDouble;
@@ -703,7 +703,7 @@ namespace GalreRo.RevitDBManager
                     Permeability = UnitUtils.ConvertToInternalUnits(thermalTab.permeability, UnitTypeId.GrainsPerHourSquareFootInchMercury),
                     Density = UnitUtils.ConvertToInternalUnits(thermalTab.density, KgPerVolume),
                     Behavior = MapThermalMaterialBehavior(thermalTab.behavior),
-                    ThermalConductivity = UnitUtils.ConvertToInternalUnits(thermalTab.termal_conductivity, UnitTypeId.BritishThermalUnitsPerHourSquareFootDegreeFahrenheit),
+                    ThermalConductivity = UnitUtils.ConvertToInternalUnits(thermalTab.termal_conductivity, UnitTypeId.BritishThermalUnitsPerHourFootDegreeFahrenheit),
                     Emissivity = thermalTab.emissivity,
                     SpecificHeat = UnitUtils.ConvertToInternalUnits(thermalTab.specific_heat, UnitTypeId.BritishThermalUnitsPerPoundDegreeFahrenheit),
                 };
@@ -854,7 +854,7 @@ namespace GalreRo.RevitDBManager
             var fileName = ToFileName($"{material.Name}_{type}{fileExtension}");
             var filePath = $"{Constants.Constants.DOWNLOAD_FOLEDER}\\{fileName}";
 
-            _httpRequest.DownloadFile(downloadPath, filePath);
+            if (!_httpRequest.DownloadFile(downloadPath, filePath)) return;
 
             if (unifiedBitmap.IsValidValue(filePath))
             {
@@ -871,7 +871,7 @@ namespace GalreRo.RevitDBManager
 
         private static double mappingGenericAssetScaleValues(String number)
         {
-            double numberToConvert = Convert.ToDouble(number);
+            double numberToConvert = Convert.ToDouble(number, CultureInfo.InvariantCulture);
             double upScaling = 0.01;
             double result = numberToConvert * upScaling;//linear scale
             return result;
