@@ -61,8 +61,6 @@ namespace GalreRo.Collector
 
                 if (hostObjType != null && !elementTypes.Contains(elType))
                 {
-                    elementTypes.Add(elType);
-
                     CompoundStructure compoundStructure = hostObjType.GetCompoundStructure();
                     if (compoundStructure != null)
                     {
@@ -306,7 +304,7 @@ namespace GalreRo.Collector
                     // get 3d view
                     ViewFamilyType viewFamilyType = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().FirstOrDefault<ViewFamilyType>(x => x.ViewFamily == ViewFamily.ThreeDimensional);
 
-                    View3D view3D = doc.ActiveView as View3D;
+                    View3D view3D = doc.ActiveView as View3D ?? View3D.CreateIsometric(doc, viewFamilyType.Id);
 
                     // collect view ids to export
                     List<ElementId> elementIds = new List<ElementId>();
@@ -344,7 +342,7 @@ namespace GalreRo.Collector
                     // get 3d view
                     ViewFamilyType viewFamilyType = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().FirstOrDefault<ViewFamilyType>(x => x.ViewFamily == ViewFamily.ThreeDimensional);
 
-                    View3D view3D = doc.ActiveView as View3D;
+                    View3D view3D = doc.ActiveView as View3D ?? View3D.CreateIsometric(doc, viewFamilyType.Id);
 
                     // collect view ids to export
                     List<ElementId> elementIds = new List<ElementId>();

@@ -93,6 +93,11 @@ namespace GalreRo.Tests.Elements
             Assert.Equal(new[] { door.Id }, categories.DOORS.Select(e => e.Id));
             Assert.Empty(categories.WINDOWS);
             Assert.False(doc.IsModifiable);
+            Assert.Equal(new[] { wall.GetTypeId() }, collector.GetAllActiveViewConSystems(doc).Select(t => t.Id));
+
+            // outside a 3D view: what a 3D view of the model shows (GetUsedElements: the product calculation's test)
+            session.MakePlanViewActive();
+            Assert.Equal(new[] { door.Id }, collector.GetUsedProducts(doc).DOORS.Select(e => e.Id));
         }
     }
 }

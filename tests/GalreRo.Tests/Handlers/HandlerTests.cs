@@ -156,7 +156,7 @@ namespace GalreRo.Tests.Handlers
         }
 
         [Fact]
-        public void Product_calculation_lists_each_drawn_product_type_once()
+        public void Product_calculation_lists_each_drawn_product_type_once_in_any_view()
         {
             Import("import-product.json");
             session.Place("800 x 2000");
@@ -164,6 +164,11 @@ namespace GalreRo.Tests.Handlers
             App.ProductCalculationDataEvent.Raise();
             var product = JsonConvert.DeserializeObject<List<ProductCalculationInfo>>(GetProductCalculationDataEventResult.status.Calculation_Info).Single();
             Assert.Equal(("800 x 2000", "2", "t-door-800"), (product.name, product.pieces, product.bim_uuid));
+
+            session.MakePlanViewActive();
+            App.ProductCalculationDataEvent.Raise();
+            product = JsonConvert.DeserializeObject<List<ProductCalculationInfo>>(GetProductCalculationDataEventResult.status.Calculation_Info).Single();
+            Assert.Equal(("800 x 2000", "2"), (product.name, product.pieces));
         }
 
         [Fact]
