@@ -23,7 +23,7 @@ namespace GalreRo.SharedParameterManager
         {
             ForgeTypeId groupeType;
             string groupName = (name != null && name != "0" && name != string.Empty) ? name : Constants.Constants.DEFAULT_PARAMETER_GROUP.ToString();
-            groupeType = (ForgeTypeId)Enum.Parse(typeof(ForgeTypeId), groupName);
+            groupeType = (ForgeTypeId)typeof(GroupTypeId).GetProperty(groupName).GetValue(null);
             return groupeType;
         }
 

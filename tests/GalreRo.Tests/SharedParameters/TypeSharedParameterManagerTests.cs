@@ -45,6 +45,13 @@ namespace GalreRo.Tests.SharedParameters
         }
 
         [Fact]
+        public void The_parameter_group_without_a_name_is_the_default_group()
+        {
+            var shared = new GalreRo.SharedParameterManager.SharedParameterManager(doc);
+            Assert.Equal(GroupTypeId.Data.TypeId, shared.GetParameterBuiltinGroup().TypeId);
+        }
+
+        [Fact]
         public void CreateAndSetSharedParameters_sets_each_storage_kind_and_the_BIM_id()
         {
             var wallType = Type<WallType>("Generic - 200mm");
