@@ -133,11 +133,11 @@ namespace GalreRo.RevitDBManager
 
         private void DeletePhysicalTab(Material material, Document revitDocument)
         {
-            if (material.StructuralAssetId.Value != -1)
+            if (material.StructuralAssetId != ElementId.InvalidElementId)
             {
                 revitDocument.Delete(material.StructuralAssetId);
             }
-            if (material.ThermalAssetId.Value != -1)
+            if (material.ThermalAssetId != ElementId.InvalidElementId)
             {
                 revitDocument.Delete(material.ThermalAssetId);
             }
@@ -339,7 +339,7 @@ namespace GalreRo.RevitDBManager
                 {
                     material.SurfaceBackgroundPatternId = background_pattern.Id;
                 }
-                if (background_pattern == null && material.SurfaceBackgroundPatternId.Value != -1)
+                if (background_pattern == null && material.SurfaceBackgroundPatternId != ElementId.InvalidElementId)
                 {
                     revitDocument.Delete(material.SurfaceBackgroundPatternId);
                 }
@@ -348,7 +348,7 @@ namespace GalreRo.RevitDBManager
                 {
                     material.SurfaceForegroundPatternId = foreground_pattern.Id;
                 }
-                if (foreground_pattern == null && material.SurfaceForegroundPatternId.Value != -1)
+                if (foreground_pattern == null && material.SurfaceForegroundPatternId != ElementId.InvalidElementId)
                 {
                     revitDocument.Delete(material.SurfaceForegroundPatternId);
                 }
@@ -356,7 +356,7 @@ namespace GalreRo.RevitDBManager
                 {
                     material.CutBackgroundPatternId = background_cut_pattern.Id;
                 }
-                if (background_cut_pattern == null && material.CutBackgroundPatternId.Value != -1)
+                if (background_cut_pattern == null && material.CutBackgroundPatternId != ElementId.InvalidElementId)
                 {
                     revitDocument.Delete(material.CutBackgroundPatternId);
                 }
@@ -365,7 +365,7 @@ namespace GalreRo.RevitDBManager
                 {
                     material.CutForegroundPatternId = foreground_cut_pattern.Id;
                 }
-                if (foreground_cut_pattern == null && material.CutForegroundPatternId.Value != -1)
+                if (foreground_cut_pattern == null && material.CutForegroundPatternId != ElementId.InvalidElementId)
                 {
                     revitDocument.Delete(material.CutForegroundPatternId);
                 }
@@ -383,26 +383,23 @@ namespace GalreRo.RevitDBManager
             bool response = false;
 
             String schemaType = article.material_type.ToUpper();
-            dynamic appearanceDate = null;
-            appearanceDate = getAppearanceDate(article, schemaType);
-            if (appearanceDate == null)
+            dynamic appearanceData = getAppearanceData(article, schemaType);
+            if (appearanceData == null)
             {
                 return response;
             }
 
             try
             {
-                ElementId existingAppearanceId = ElementId.InvalidElementId;
                 Asset materialAssetToEdit = GetAssetForEdite(schemaType);
 
                 //Necessary: make AppearanceAssetElement to apply on material
-                AppearanceAssetElement appearanceAsset = AppearanceAssetElement.GetAppearanceAssetElementByName(revitDocument, appearanceDate.name);
+                AppearanceAssetElement appearanceAsset = AppearanceAssetElement.GetAppearanceAssetElementByName(revitDocument, appearanceData.name);
 
                 if (appearanceAsset == null)
                 {
-                    appearanceAsset = AppearanceAssetElement.Create(revitDocument, appearanceDate.name, materialAssetToEdit);
+                    appearanceAsset = AppearanceAssetElement.Create(revitDocument, appearanceData.name, materialAssetToEdit);
                     material.AppearanceAssetId = appearanceAsset.Id;
-                    existingAppearanceId = appearanceAsset.Id;
                     revitDocument.Regenerate();
                 }
 
@@ -410,66 +407,66 @@ namespace GalreRo.RevitDBManager
                 {
                     materialAssetToEdit = editScope.Start(appearanceAsset.Id);
 
-                    if (appearanceDate.description != null && appearanceDate.description != "")
+                    if (appearanceData.description != null && appearanceData.description != "")
                     {
                         AssetPropertyString descriptionProperty = materialAssetToEdit.FindByName("description") as AssetPropertyString;
-                        descriptionProperty.Value = appearanceDate.description;
+                        descriptionProperty.Value = appearanceData.description;
                     }
 
-                    if (appearanceDate.keywords != null && appearanceDate.keywords != "")
+                    if (appearanceData.keywords != null && appearanceData.keywords != "")
                     {
                         AssetPropertyString keywordProperty = materialAssetToEdit.FindByName("keyword") as AssetPropertyString;
-                        keywordProperty.Value = appearanceDate.keywords;
+                        keywordProperty.Value = appearanceData.keywords;
                     }
 
                     if (schemaType == Constants.Constants.PLASTIC_TYPE)
                     {
-                        PlasticMaterialAppearanceTab plasticDate = article.plastic_appearance;
+                        PlasticMaterialAppearanceTab plasticData = article.plastic_appearance;
 
-                        if (plasticDate.colour != null)
+                        if (plasticData.colour != null)
                         {
                             AssetPropertyDoubleArray4d assetColor = materialAssetToEdit.FindByName("plasticvinyl_color") as AssetPropertyDoubleArray4d;
-                            assetColor.SetValueAsColor(new Color(plasticDate.colour.r, plasticDate.colour.g, plasticDate.colour.b));
+                            assetColor.SetValueAsColor(new Color(plasticData.colour.r, plasticData.colour.g, plasticData.colour.b));
                         }
 
                         AssetPropertyInteger type = materialAssetToEdit.FindByName("plasticvinyl_type") as AssetPropertyInteger;
-                        type.Value = MapPlasticAssetValues(plasticDate.type);
+                        type.Value = MapPlasticAssetValues(plasticData.type);
 
                         AssetPropertyInteger application = materialAssetToEdit.FindByName("plasticvinyl_application") as AssetPropertyInteger;
-                        application.Value = MapPlasticAssetValues(plasticDate.finish);
+                        application.Value = MapPlasticAssetValues(plasticData.finish);
 
                         AssetPropertyReference bumpMap = materialAssetToEdit.FindByName("plasticvinyl_bump_map") as AssetPropertyReference;
                         AssetPropertyDouble bumpAmount = materialAssetToEdit.FindByName("plasticvinyl_bump_amount") as AssetPropertyDouble;
                         var finishBumpMapConnectedAsset = bumpMap.GetSingleConnectedAsset();
-                        if (finishBumpMapConnectedAsset != null && plasticDate.image_finish_bumps != null)
+                        if (finishBumpMapConnectedAsset != null && plasticData.image_finish_bumps != null)
                         {
-                            SetBumpMapImage(material, plasticDate.image_finish_bumps, Constants.Constants.IMAGE_FINISH, finishBumpMapConnectedAsset);
+                            SetBumpMapImage(material, plasticData.image_finish_bumps, Constants.Constants.IMAGE_FINISH, finishBumpMapConnectedAsset);
                         }
 
-                        if (plasticDate.amount_finish_bumps != null)
+                        if (plasticData.amount_finish_bumps != null)
                         {
-                            bumpAmount.Value = Double.Parse(plasticDate.amount_finish_bumps, CultureInfo.InvariantCulture);
+                            bumpAmount.Value = Double.Parse(plasticData.amount_finish_bumps, CultureInfo.InvariantCulture);
                         }
 
                         AssetPropertyReference patternMap = materialAssetToEdit.FindByName("plasticvinyl_pattern_map") as AssetPropertyReference;
                         AssetPropertyDouble patternAmount = materialAssetToEdit.FindByName("plasticvinyl_pattern_amount") as AssetPropertyDouble;
                         var patternMapConnectedAsset = patternMap.GetSingleConnectedAsset();
-                        if (patternMapConnectedAsset != null && plasticDate.image_relief_pattern != null)
+                        if (patternMapConnectedAsset != null && plasticData.image_relief_pattern != null)
                         {
-                            SetBumpMapImage(material, plasticDate.image_relief_pattern, Constants.Constants.IMAGE_RELIEF, patternMapConnectedAsset);
+                            SetBumpMapImage(material, plasticData.image_relief_pattern, Constants.Constants.IMAGE_RELIEF, patternMapConnectedAsset);
                         }
-                        if (plasticDate.amount_relief_pattern != null)
+                        if (plasticData.amount_relief_pattern != null)
                         {
-                            patternAmount.Value = Double.Parse(plasticDate.amount_relief_pattern, CultureInfo.InvariantCulture);
+                            patternAmount.Value = Double.Parse(plasticData.amount_relief_pattern, CultureInfo.InvariantCulture);
                         }
 
-                        if (plasticDate.image_finish_bumps == null && finishBumpMapConnectedAsset != null)
+                        if (plasticData.image_finish_bumps == null && finishBumpMapConnectedAsset != null)
                         {
                             AssetPropertyString bitmap = finishBumpMapConnectedAsset.FindByName("unifiedbitmap_Bitmap") as AssetPropertyString;
                             bitmap.Value = string.Empty;
                         }
 
-                        if (plasticDate.image_relief_pattern == null && patternMapConnectedAsset != null)
+                        if (plasticData.image_relief_pattern == null && patternMapConnectedAsset != null)
                         {
                             AssetPropertyString bitmap = patternMapConnectedAsset.FindByName("unifiedbitmap_Bitmap") as AssetPropertyString;
                             bitmap.Value = string.Empty;
@@ -477,15 +474,15 @@ namespace GalreRo.RevitDBManager
                     }
                     else if (schemaType == Constants.Constants.GENERIC_TYPE)
                     {
-                        GenericMaterialAppearanceTab genericDate = article.generic_appearance;
+                        GenericMaterialAppearanceTab genericData = article.generic_appearance;
 
                         AssetPropertyDouble assetImageFade = materialAssetToEdit.FindByName("generic_diffuse_image_fade") as AssetPropertyDouble;
                         AssetPropertyDouble assetGlossienss = materialAssetToEdit.FindByName("generic_glossiness") as AssetPropertyDouble;
                         AssetPropertyBoolean assetIsMetal = materialAssetToEdit.FindByName("generic_is_metal") as AssetPropertyBoolean;
 
-                        assetImageFade.Value = mappingGenericAssetScaleValues(genericDate.generic_image_fade);
-                        assetGlossienss.Value = mappingGenericAssetScaleValues(genericDate.glossiness);
-                        if (genericDate.highlights == "metalic")
+                        assetImageFade.Value = mappingGenericAssetScaleValues(genericData.generic_image_fade);
+                        assetGlossienss.Value = mappingGenericAssetScaleValues(genericData.glossiness);
+                        if (genericData.highlights == "metalic")
                         {
                             assetIsMetal.Value = true;
                         }
@@ -497,17 +494,16 @@ namespace GalreRo.RevitDBManager
                         AssetPropertyDoubleArray4d assetColor = materialAssetToEdit.FindByName("generic_diffuse") as AssetPropertyDoubleArray4d;
                         AssetPropertyDoubleArray4d bumpMap = materialAssetToEdit.FindByName("generic_bump_map") as AssetPropertyDoubleArray4d;
 
-                        if (genericDate.generic_colour != null)
+                        if (genericData.generic_colour != null)
                         {
-                            assetColor.SetValueAsColor(new Color(genericDate.generic_colour.r, genericDate.generic_colour.g, genericDate.generic_colour.b));
+                            assetColor.SetValueAsColor(new Color(genericData.generic_colour.r, genericData.generic_colour.g, genericData.generic_colour.b));
                         }
 
                         var assetColorTextureConnectetdAsset = assetColor.GetSingleConnectedAsset();
-                        var assetColorForce = assetColor as AssetProperty;
                         if (assetColorTextureConnectetdAsset == null)
                         {
-                            assetColorForce.AddConnectedAsset("UnifiedBitmap");
-                            assetColorTextureConnectetdAsset = assetColorForce.GetSingleConnectedAsset();
+                            assetColor.AddConnectedAsset("UnifiedBitmap");
+                            assetColorTextureConnectetdAsset = assetColor.GetSingleConnectedAsset();
                         }
 
                         if (bumpMap.GetSingleConnectedAsset() == null)
@@ -517,37 +513,35 @@ namespace GalreRo.RevitDBManager
 
                         if (assetColorTextureConnectetdAsset != null)
                         {
-                            AssetPropertyInteger filtering = assetColorTextureConnectetdAsset.FindByName("unifiedbitmap_Filtering") as AssetPropertyInteger;
                             AssetPropertyBoolean invert = assetColorTextureConnectetdAsset.FindByName("unifiedbitmap_Invert") as AssetPropertyBoolean;
                             if (invert != null)
                             {
                                 invert.Value = true;
                             }
 
-                            AssetPropertyDouble colorTextureAmout = assetColorTextureConnectetdAsset.FindByName("unifiedbitmap_RGBAmoun") as AssetPropertyDouble;
-                            AssetPropertyBoolean framencTextureReal = assetColorTextureConnectetdAsset.FindByName("texture_LinkTextureTransforms") as AssetPropertyBoolean;
-                            if (framencTextureReal != null)
+                            AssetPropertyBoolean linkTextureTransforms = assetColorTextureConnectetdAsset.FindByName("texture_LinkTextureTransforms") as AssetPropertyBoolean;
+                            if (linkTextureTransforms != null)
                             {
-                                framencTextureReal.Value = true;
+                                linkTextureTransforms.Value = true;
                             }
 
-                            if (genericDate.generic_image != null)
+                            if (genericData.generic_image != null)
                             {
-                                SetBumpMapImage(material, genericDate.generic_image, Constants.Constants.IMAGE_GENERIC, assetColorTextureConnectetdAsset);
+                                SetBumpMapImage(material, genericData.generic_image, Constants.Constants.IMAGE_GENERIC, assetColorTextureConnectetdAsset);
                             }
 
                         }
 
                         AssetPropertyDouble directAmount = materialAssetToEdit.FindByName("generic_reflectivity_at_0deg") as AssetPropertyDouble;
                         AssetPropertyDouble obliqueAmout = materialAssetToEdit.FindByName("generic_reflectivity_at_90deg") as AssetPropertyDouble;
-                        if (directAmount != null & genericDate.direct != null)
+                        if (directAmount != null & genericData.direct != null)
                         {
-                            directAmount.Value = mappingGenericAssetScaleValues(genericDate.direct);
+                            directAmount.Value = mappingGenericAssetScaleValues(genericData.direct);
                         }
 
-                        if (obliqueAmout != null & genericDate.oblique != null)
+                        if (obliqueAmout != null & genericData.oblique != null)
                         {
-                            obliqueAmout.Value = mappingGenericAssetScaleValues(genericDate.oblique);
+                            obliqueAmout.Value = mappingGenericAssetScaleValues(genericData.oblique);
                         }
 
                         AssetPropertyDouble transparency_amount = materialAssetToEdit.FindByName("generic_transparency") as AssetPropertyDouble;
@@ -556,67 +550,67 @@ namespace GalreRo.RevitDBManager
                         AssetPropertyDouble refraction = materialAssetToEdit.FindByName("generic_refraction_index") as AssetPropertyDouble;
                         AssetPropertyInteger glossy_samples = materialAssetToEdit.FindByName("generic_refraction_glossy_samples") as AssetPropertyInteger;
 
-                        if (transparency_amount != null & genericDate.transparency_amount != null)
+                        if (transparency_amount != null & genericData.transparency_amount != null)
                         {
-                            transparency_amount.Value = mappingGenericAssetScaleValues(genericDate.transparency_amount);
+                            transparency_amount.Value = mappingGenericAssetScaleValues(genericData.transparency_amount);
                         }
 
-                        if (transparency_image_fade != null & genericDate.transparency_image_fade != null)
+                        if (transparency_image_fade != null & genericData.transparency_image_fade != null)
                         {
-                            transparency_image_fade.Value = mappingGenericAssetScaleValues(genericDate.transparency_image_fade);
+                            transparency_image_fade.Value = mappingGenericAssetScaleValues(genericData.transparency_image_fade);
                         }
 
-                        if (translucency != null & genericDate.translucency != null)
+                        if (translucency != null & genericData.translucency != null)
                         {
-                            translucency.Value = mappingGenericAssetScaleValues(genericDate.translucency);
+                            translucency.Value = mappingGenericAssetScaleValues(genericData.translucency);
                         }
 
-                        if (refraction != null & appearanceDate.refraction != null)
+                        if (refraction != null & appearanceData.refraction != null)
                         {
-                            refraction.Value = Convert.ToDouble(appearanceDate.refraction, CultureInfo.InvariantCulture);
+                            refraction.Value = Convert.ToDouble(appearanceData.refraction, CultureInfo.InvariantCulture);
                         }
 
                         AssetPropertyDoubleArray4d self_illum_filter_map = materialAssetToEdit.FindByName("generic_self_illum_filter_map") as AssetPropertyDoubleArray4d;
                         AssetPropertyDouble luminance = materialAssetToEdit.FindByName("generic_self_illum_luminance") as AssetPropertyDouble;
                         AssetPropertyDouble color_temperature = materialAssetToEdit.FindByName("generic_self_illum_color_temperature") as AssetPropertyDouble;
-                        if (self_illum_filter_map != null & genericDate.self_illumination_colour != null)
+                        if (self_illum_filter_map != null & genericData.self_illumination_colour != null)
                         {
-                            self_illum_filter_map.SetValueAsColor(new Color(genericDate.self_illumination_colour.r, genericDate.self_illumination_colour.g, (Byte)appearanceDate.self_illumination_colour.b));
+                            self_illum_filter_map.SetValueAsColor(new Color(genericData.self_illumination_colour.r, genericData.self_illumination_colour.g, genericData.self_illumination_colour.b));
                         }
-                        if (luminance != null & genericDate.luminance != null)
+                        if (luminance != null & genericData.luminance != null)
                         {
-                            luminance.Value = Convert.ToDouble(genericDate.luminance, CultureInfo.InvariantCulture);
+                            luminance.Value = Convert.ToDouble(genericData.luminance, CultureInfo.InvariantCulture);
                         }
 
-                        if (color_temperature != null & genericDate.color_temperature != null)
+                        if (color_temperature != null & genericData.color_temperature != null)
                         {
-                            color_temperature.Value = Convert.ToDouble(genericDate.color_temperature, CultureInfo.InvariantCulture);
+                            color_temperature.Value = Convert.ToDouble(genericData.color_temperature, CultureInfo.InvariantCulture);
                         }
 
                         AssetPropertyDouble bump_amount = materialAssetToEdit.FindByName("generic_bump_amount") as AssetPropertyDouble;
 
-                        if (bump_amount != null & appearanceDate.bump_amount != null)
+                        if (bump_amount != null & appearanceData.bump_amount != null)
                         {
-                            bump_amount.Value = mappingGenericAssetScaleValues(appearanceDate.bump_amount);
+                            bump_amount.Value = mappingGenericAssetScaleValues(appearanceData.bump_amount);
                         }
 
-                        Asset assetMapReal = bumpMap.GetSingleConnectedAsset();
-                        if (genericDate.bump_image != null)
+                        Asset bumpMapAsset = bumpMap.GetSingleConnectedAsset();
+                        if (genericData.bump_image != null)
                         {
 
-                            SetBumpMapImage(material, genericDate.bump_image, Constants.Constants.IMAGE_G_BUMP, assetMapReal);
-                            SetBumpMapImage(material, genericDate.bump_image, Constants.Constants.IMAGE_G_BUMP, assetMapReal);
+                            SetBumpMapImage(material, genericData.bump_image, Constants.Constants.IMAGE_G_BUMP, bumpMapAsset);
+                            SetBumpMapImage(material, genericData.bump_image, Constants.Constants.IMAGE_G_BUMP, bumpMapAsset);
                         }
 
                         AssetPropertyDoubleArray4d tint_color = materialAssetToEdit.FindByName("common_Tint_color") as AssetPropertyDoubleArray4d;
-                        if (tint_color != null && appearanceDate.colour_tint != null)
+                        if (tint_color != null && appearanceData.colour_tint != null)
                         {
-                            AssetPropertyBoolean tomTintToggle = materialAssetToEdit.FindByName("common_Tint_toggle") as AssetPropertyBoolean;
-                            if (tomTintToggle != null && !tomTintToggle.Value)
+                            AssetPropertyBoolean tintToggle = materialAssetToEdit.FindByName("common_Tint_toggle") as AssetPropertyBoolean;
+                            if (tintToggle != null && !tintToggle.Value)
                             {
-                                tomTintToggle.Value = true;
+                                tintToggle.Value = true;
                             }
-                            tint_color.SetValueAsColor(new Color((Byte)appearanceDate.colour_tint.r, (Byte)appearanceDate.colour_tint.g, (Byte)appearanceDate.colour_tint.b));
+                            tint_color.SetValueAsColor(new Color(genericData.colour_tint.r, genericData.colour_tint.g, genericData.colour_tint.b));
                         }
                     }
                     editScope.Commit(true);
@@ -641,7 +635,7 @@ namespace GalreRo.RevitDBManager
 
             try
             {
-                ForgeTypeId cutLengthKgPerMeterSquared = UnitTypeId.KilogramsPerCubicMeter;
+                ForgeTypeId KgPerVolume = UnitTypeId.KilogramsPerCubicMeter;
 
                 // Get existing structAsset
                 var structAsset = _elementCollector.GetElementOfType(revitDocument, typeof(PropertySetElement)).Where(e => e.Name == physicalTab.name).FirstOrDefault() as PropertySetElement;
@@ -654,7 +648,7 @@ namespace GalreRo.RevitDBManager
 
                 StructuralAsset structuralAssetClass = new StructuralAsset(physicalTab.name, StructuralAssetClass.Basic);
                 
-                    structuralAssetClass.Density = UnitUtils.ConvertToInternalUnits(physicalTab.density, cutLengthKgPerMeterSquared);
+                    structuralAssetClass.Density = UnitUtils.ConvertToInternalUnits(physicalTab.density, KgPerVolume);
                     structuralAssetClass.SubClass = "Sub Class";
                 
                 structAsset = PropertySetElement.Create(revitDocument, structuralAssetClass);
@@ -738,7 +732,6 @@ namespace GalreRo.RevitDBManager
                 return null;
             }
 
-            List<FillPatternElement> temporaryElements = new List<FillPatternElement>();
             FillPatternElement returnFill = _elementCollector.GetFillPatternByName(revitDocument, graphicsPattern.name, graphicsPattern.type.ToUpper());
             if (returnFill != null && returnFill.GetFillPattern().Target.ToString().ToUpper() == graphicsPattern.type.ToUpper())
             {
@@ -747,7 +740,6 @@ namespace GalreRo.RevitDBManager
             else
             {
                 Dictionary<int, List<string>> mainRowDataCollection = new Dictionary<int, List<string>>();
-                List<Pattern> allPatterns = new List<Pattern>();
                 Pattern allPattern = new Pattern();
                 allPattern.Name = graphicsPattern.name;
                 allPattern.Type = graphicsPattern.type;
@@ -770,42 +762,41 @@ namespace GalreRo.RevitDBManager
                         areaInchMilimeters = UnitTypeId.Millimeters;
                     }
 
-                    foreach (string type in row.Value)
+                    foreach (string value in row.Value)
                     {
                         if (counter == 0)
                         {
-                            temporatyAttributes.angle = UnitUtils.ConvertToInternalUnits(double.Parse(type, CultureInfo.InvariantCulture), areaAngle);
+                            temporatyAttributes.angle = UnitUtils.ConvertToInternalUnits(double.Parse(value, CultureInfo.InvariantCulture), areaAngle);
                         }
                         if (counter == 1)
                         {
-                            temporatyAttributes.x = UnitUtils.ConvertToInternalUnits(double.Parse(type, CultureInfo.InvariantCulture), areaInchMilimeters);
+                            temporatyAttributes.x = UnitUtils.ConvertToInternalUnits(double.Parse(value, CultureInfo.InvariantCulture), areaInchMilimeters);
                         }
                         if (counter == 2)
                         {
-                            temporatyAttributes.y = UnitUtils.ConvertToInternalUnits(double.Parse(type, CultureInfo.InvariantCulture), areaInchMilimeters);
+                            temporatyAttributes.y = UnitUtils.ConvertToInternalUnits(double.Parse(value, CultureInfo.InvariantCulture), areaInchMilimeters);
                         }
                         if (counter == 3)
                         {
-                            temporatyAttributes.shift = UnitUtils.ConvertToInternalUnits(double.Parse(type, CultureInfo.InvariantCulture), areaInchMilimeters);
+                            temporatyAttributes.shift = UnitUtils.ConvertToInternalUnits(double.Parse(value, CultureInfo.InvariantCulture), areaInchMilimeters);
                         }
                         if (counter == 4)
                         {
-                            temporatyAttributes.offset = UnitUtils.ConvertToInternalUnits(double.Parse(type, CultureInfo.InvariantCulture), areaInchMilimeters);
+                            temporatyAttributes.offset = UnitUtils.ConvertToInternalUnits(double.Parse(value, CultureInfo.InvariantCulture), areaInchMilimeters);
 
                         }
                         if (counter == 5)
                         {
-                            temporatyAttributes.space = Math.Abs(UnitUtils.ConvertToInternalUnits(double.Parse(type, CultureInfo.InvariantCulture), areaInchMilimeters));
+                            temporatyAttributes.space = Math.Abs(UnitUtils.ConvertToInternalUnits(double.Parse(value, CultureInfo.InvariantCulture), areaInchMilimeters));
                         }
                         if (counter == 6)
                         {
-                            temporatyAttributes.dash = Math.Abs(UnitUtils.ConvertToInternalUnits(double.Parse(type, CultureInfo.InvariantCulture), areaInchMilimeters));
+                            temporatyAttributes.dash = Math.Abs(UnitUtils.ConvertToInternalUnits(double.Parse(value, CultureInfo.InvariantCulture), areaInchMilimeters));
                         }
                         counter++;
                     }
                     allPattern.Attributes.Add(temporatyAttributes);
                 }
-                allPatterns.Add(allPattern);
                 FillPatternTarget fillPatternTarget = FillPatternTarget.Drafting;
                 if (allPattern.Type.ToUpper() == "MODEL")
                 {
@@ -827,23 +818,22 @@ namespace GalreRo.RevitDBManager
                 }
                 fillPattern.SetFillGrids(gridArray);
                 returnFill = FillPatternElement.Create(revitDocument, fillPattern);
-                temporaryElements.Add(returnFill);
                 return returnFill;
             }
         }
 
-        private dynamic getAppearanceDate(Article article, String schemType)
+        private dynamic getAppearanceData(Article article, String schemType)
         {
-            dynamic appearanceDate = null;
+            dynamic appearanceData = null;
             if (Constants.Constants.PLASTIC_TYPE == schemType)
             {
-                appearanceDate = article.plastic_appearance;
+                appearanceData = article.plastic_appearance;
             }
             else if (Constants.Constants.GENERIC_TYPE == schemType)
             {
-                appearanceDate = article.generic_appearance;
+                appearanceData = article.generic_appearance;
             }
-            return appearanceDate;
+            return appearanceData;
         }
 
         private void SetBumpMapImage(Material material, String downloadPath, String type, Asset finishBumpMapConnectedAsset)
@@ -937,7 +927,6 @@ namespace GalreRo.RevitDBManager
                     AssetProperty singleProperty = item[i];
                     if (singleProperty.NumberOfConnectedProperties < 1)
                         continue;
-                    Asset connectedAsset = singleProperty.GetConnectedProperty(0) as Asset;
 
                     if (singleProperty.Name == "plasticvinyl_bump_map" && schemType == Constants.Constants.PLASTIC_TYPE)
                     {
@@ -962,7 +951,7 @@ namespace GalreRo.RevitDBManager
         private int TransparencyMapping(int numberToMap)
         {
             double procentages = Math.Round(((double)numberToMap / 255) * 100);
-            int intPercentages = (int)Math.Round((double)(procentages / 100) * 100);
+            int intPercentages = (int)Math.Round((procentages / 100) * 100);
             int mappedValue = Math.Abs(intPercentages - 100);
             return mappedValue;
         }
