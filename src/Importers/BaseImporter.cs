@@ -42,12 +42,12 @@ namespace GalreRo.Importers
             app = uiapp;
             revitDocument = uiapp.ActiveUIDocument.Document;
             _structureParser = new StructureParserManager();
-            ITypesManager _typesManager = new TypesManager();
-            _typeImporter = new TypeImporter(_typesManager);
+            ITypesManager typesManager = new TypesManager();
+            _typeImporter = new TypeImporter(typesManager);
             _elementCollector = new ElementCollector();
-            IMaterialsManager _materialsManager = new MaterialsManager();
-            _materialImporter = new MaterialImporter(_materialsManager, _elementCollector);
-            _compoundStructureManager = new CompoundStructureManager(_materialsManager);
+            IMaterialsManager materialsManager = new MaterialsManager();
+            _materialImporter = new MaterialImporter(materialsManager, _elementCollector);
+            _compoundStructureManager = new CompoundStructureManager(materialsManager);
             _typeSharedParameterManager = new TypeSharedParameterManager();
             _httpRequest = new HttpRequest();
             _loadableFamiliesImporter = new LoadableFamiliesImporter();

@@ -31,22 +31,22 @@ namespace GalreRo.Importers
 
             if (element == null)
             {
-                var Raling = new FilteredElementCollector(revitDocument)
+                var railingType = new FilteredElementCollector(revitDocument)
                 .OfClass(typeof(RailingType))
                 .Cast<RailingType>()
                 .Where(e => e.FamilyName == systemDataForImport.system_type)
                 .FirstOrDefault();
 
-                if (Raling == null)
+                if (railingType == null)
                 {
                     // the railing family has another name on a localized install
-                    Raling = new FilteredElementCollector(revitDocument).OfClass(typeof(RailingType)).Cast<RailingType>().FirstOrDefault();
+                    railingType = new FilteredElementCollector(revitDocument).OfClass(typeof(RailingType)).Cast<RailingType>().FirstOrDefault();
                 }
 
                 using (Transaction transaction = new Transaction(revitDocument, "Duplicate Raling"))
                 {
                     transaction.Start();
-                    element = Raling.Duplicate(systemDataForImport.name);
+                    element = railingType.Duplicate(systemDataForImport.name);
                     transaction.Commit();
                 }
             }

@@ -54,13 +54,13 @@ namespace GalreRo.RevitDBManager
 			var elementsCollector = new FilteredElementCollector(revitDocument).OfCategory(categoryOfTheType);
 			var elements = elementsCollector.ToList();
 			Element resultElement = null;
-			var elemntCateogory = new ElementId(categoryOfTheType);
+			var elementCategory = new ElementId(categoryOfTheType);
 
 			if (elementType != typeof(WallFoundationType))
 			{
 				foreach (var item in elements)
 				{
-					if (item.GetType() == elementType && (item as HostObjAttributes).GetCompoundStructure() != null && item.Category.Id == elemntCateogory)
+					if (item.GetType() == elementType && (item as HostObjAttributes).GetCompoundStructure() != null && item.Category.Id == elementCategory)
 					{
 						var element = item as HostObjAttributes;
 						resultElement = element;
@@ -74,7 +74,7 @@ namespace GalreRo.RevitDBManager
 				{
 					if (item.GetType() == elementType)
 					{
-						if (item.Category.Id == elemntCateogory)
+						if (item.Category.Id == elementCategory)
 						{
 							resultElement = item;
 							return resultElement;
@@ -113,7 +113,6 @@ namespace GalreRo.RevitDBManager
 			List<ElementId> listElementId = new List<ElementId>();
 			foreach (var id in familySymbols)
 			{
-				Element type = revitDocument.GetElement(id);
 				listElementId.Add(id);
 			}
 			return listElementId;

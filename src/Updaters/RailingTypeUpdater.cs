@@ -6,7 +6,6 @@ using GalreRo.ExternalEvents.Result;
 using GalreRo.Models;
 using System;
 using System.Collections.Generic;
-using Material = GalreRo.Models.MaterialProduct;
 
 namespace GalreRo.Updaters
 {

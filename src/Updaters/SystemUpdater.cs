@@ -5,7 +5,6 @@ using GalreRo.ExternalEvents.Result;
 using GalreRo.Models;
 using System;
 using System.Collections.Generic;
-using Door = GalreRo.Models.LoadableFamilyProduct;
 
 namespace GalreRo.Updaters
 {
@@ -112,7 +111,7 @@ namespace GalreRo.Updaters
             var compoundStructure = _compoundStructureManager.CreateCompoundStructure(_systemDataForUpdate);
             var hostObjAttributes = revitDocument.GetElement(elementForUpdate.Id) as HostObjAttributes;
 
-            if (hostObjAttributes != null && compoundStructure.IsValid(revitDocument, out var pair, out var capacity))
+            if (hostObjAttributes != null && compoundStructure.IsValid(revitDocument, out var errors, out var layerErrors))
             {
                 _compoundStructureManager.CreateSystemLayers(hostObjAttributes, compoundStructure);
             }

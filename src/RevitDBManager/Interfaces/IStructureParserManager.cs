@@ -25,9 +25,9 @@ namespace GalreRo.RevitDBManager.Interfaces
         /// <summary>
         /// Gets multiple products based on the provided product data.
         /// </summary>
-        /// <param name="productDate">The product data as a JSON string.</param>
+        /// <param name="productData">The product data as a JSON string.</param>
         /// <returns>The multiple products imported.</returns>
-        ImportMultipleStructures GetMultipleProducts(string productDate);
+        ImportMultipleStructures GetMultipleProducts(string productData);
 
         /// <summary>
         /// Gets the headers from the export data.
