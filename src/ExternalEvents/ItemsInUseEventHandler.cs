@@ -56,9 +56,7 @@ namespace GalreRo.ExternalEvents
 
         public void Execute(UIApplication app)
         {
-            ProductCategories productCategories = new ProductCategories();
             Document doc = app.ActiveUIDocument.Document;
-            List<ProductCalculationInfo> ProductsInfo = new List<ProductCalculationInfo>();
             EventResult result = new EventResult();
             result.Status = false;
             BackgroundProgress prBar = new BackgroundProgress();
@@ -86,17 +84,15 @@ namespace GalreRo.ExternalEvents
                 try
                 {
                     ElementCategories elementCategories = _elementCollector.GetUsedElements(doc);
-                    var ActiveView = elementCategories.CONSYSTEMTYPES;
-                    var cuPar = new AllActiveViewElements(_elementCollector, _getParameters, _mapping, _parameterStorage, _typeSharedParameterManager, _materialsManager);
+                    var conSystemElements = elementCategories.CONSYSTEMTYPES;
                     var calculationInfo = new CalculationInfo();
                     prBar.ProgressBartCount(elementCategories);
 
-                    foreach (var currentElement in ActiveView)
+                    foreach (var currentElement in conSystemElements)
                     {
                        prBar.ProgrssBarChange();
 
                         var elType = doc.GetElement(currentElement.GetTypeId()) as ElementType;
-                        var mapType = _mapping.MappingElementTypes(elType);
 
                         var elementsToInfo = elementCategories.CONSYSTEMTYPES.Where(e => e.Name == currentElement.Name).ToList();
 
@@ -136,7 +132,7 @@ namespace GalreRo.ExternalEvents
                 }
                 catch (Exception ex)
                 {
-                    ErrorLogs.WriteErrorLogFile(result.Operation_Type, result.Product_Type, result.Product_Name, result.Product_ID, ex.Message.ToString(), ex.StackTrace.ToString());
+                    ErrorLogs.WriteErrorLogFile(result.Operation_Type, result.Product_Type, result.Product_Name, result.Product_ID, ex.Message, ex.StackTrace);
                     tg.RollBack();
                     ItemsInUseEventResult.status = result;
                     prBar.DisposeForm();

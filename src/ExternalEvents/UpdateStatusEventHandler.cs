@@ -116,8 +116,8 @@ namespace GalreRo.ExternalEvents
                     }
                     else if (product.import_type.ToUpper() == Constants.Constants.RALING_TYPE)
                     {
-                        System.Type wall_type = typeof(Autodesk.Revit.DB.Architecture.RailingType);
-                        Element railing_element = _elementCollector.GetElementByGUUID(doc, wall_type, Constants.Constants.BIM_UUID, product.id) as Element;
+                        System.Type railing_type = typeof(Autodesk.Revit.DB.Architecture.RailingType);
+                        Element railing_element = _elementCollector.GetElementByGUUID(doc, railing_type, Constants.Constants.BIM_UUID, product.id) as Element;
                         if (railing_element != null)
                         {
                             Parameter updateAtParameter = railing_element.LookupParameter(Constants.Constants.BIM_UPDATED_AT);
@@ -132,7 +132,7 @@ namespace GalreRo.ExternalEvents
             catch (Exception e)
             {
                 eventStatus.Status = false;
-                ErrorLogs.WriteErrorLogFile(eventStatus.Operation_Type, eventStatus.Product_Type, eventStatus.Product_Name, eventStatus.Product_ID, e.Message.ToString(), e.StackTrace.ToString());
+                ErrorLogs.WriteErrorLogFile(eventStatus.Operation_Type, eventStatus.Product_Type, eventStatus.Product_Name, eventStatus.Product_ID, e.Message, e.StackTrace);
                 UpdateStatusEventResult.status = eventStatus;
                 return;
             }
