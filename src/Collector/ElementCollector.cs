@@ -101,7 +101,6 @@ namespace GalreRo.Collector
         public FamilySymbol? GetFamilySymbolsByFamilyName(Document doc, string name)
         {
             FamilySymbol? familySymbol = null;
-            FilteredElementCollector col = new FilteredElementCollector(doc);
             List<FamilySymbol> types = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().ToList();
 
             foreach (FamilySymbol type in types)
@@ -119,7 +118,6 @@ namespace GalreRo.Collector
         public FamilySymbol? GetFamilySymbolsByName(Document doc, string name)
         {
             FamilySymbol? familySymbol = null;
-            FilteredElementCollector col = new FilteredElementCollector(doc);
             List<FamilySymbol> types = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().ToList();
 
             foreach (FamilySymbol type in types)
@@ -135,18 +133,13 @@ namespace GalreRo.Collector
         }
         public List<Element> GetElementOfType(Document doc, Type type)
         {
-            List<Element> elements = new List<Element>();
-
-            elements = new FilteredElementCollector(doc).OfClass(type).ToList();
+            List<Element> elements = new FilteredElementCollector(doc).OfClass(type).ToList();
 
             return elements;
         }
         public Object GetElementByGUUID(Document doc, Type type, string parameterName, string guuid)
         {
-            List<Element> elements = new List<Element>();
-
-            elements = new FilteredElementCollector(doc).OfClass(type).ToList();
-            List<String> instancesNotWithGuuid = new List<String>();
+            List<Element> elements = new FilteredElementCollector(doc).OfClass(type).ToList();
             foreach (Element element in elements)
             {
                 Parameter parameter = element.LookupParameter(parameterName);
@@ -154,7 +147,6 @@ namespace GalreRo.Collector
                 {
                     return element;
                 }
-                instancesNotWithGuuid.Add(element.Name);
             }
             return null;
         }
@@ -406,7 +398,7 @@ namespace GalreRo.Collector
                 {
                     try
                     {
-                        if ((string)entity.Get<string>(parameterName) != null)
+                        if (entity.Get<string>(parameterName) != null)
                         {
                             retVal = entity.Get<bool>(Constants.Constants.BIM_Article);
                         }                        

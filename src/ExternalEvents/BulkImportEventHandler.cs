@@ -114,14 +114,14 @@ namespace GalreRo.ExternalEvents
                 {
                     if (exp.Message.Contains("The model was saved by a later version of Revit."))
                     {
-                        TaskDialog.Show("Version", exp.Message.ToString());
+                        TaskDialog.Show("Version", exp.Message);
                         eventResult.FE_Show_Erorr_Message = false;
                     }
 
                     tg.RollBack();
                     eventResult.Status = false;
                     eventResult.FE_Show_Erorr_Message = true;
-                    ErrorLogs.WriteErrorLogFile(eventResult.Operation_Type, eventResult.Product_Type, eventResult.Product_Name, eventResult.Product_ID, exp.Message.ToString(), exp.StackTrace.ToString());
+                    ErrorLogs.WriteErrorLogFile(eventResult.Operation_Type, eventResult.Product_Type, eventResult.Product_Name, eventResult.Product_ID, exp.Message, exp.StackTrace);
                     BulkImportEventResult.status = eventResult;
                     if (thread.IsAlive)
                     {

@@ -103,7 +103,7 @@ namespace GalreRo.ExternalEvents
                     tg.RollBack();
                     eventResult.Status = false;
                     eventResult.FE_Show_Erorr_Message = true;
-                    ErrorLogs.WriteErrorLogFile(eventResult.Operation_Type, eventResult.Product_Type, eventResult.Product_Name, eventResult.Product_ID, exp.Message.ToString(), exp.StackTrace.ToString());
+                    ErrorLogs.WriteErrorLogFile(eventResult.Operation_Type, eventResult.Product_Type, eventResult.Product_Name, eventResult.Product_ID, exp.Message, exp.StackTrace);
                     ExportEventResult.status = eventResult;
                     return;
                 }
@@ -125,16 +125,6 @@ namespace GalreRo.ExternalEvents
                 while ((line = reader.ReadLine()) != null)
                 {
                     resourceList.Add(line);
-                }
-            }
-
-            List<string> fileList = new List<string>();
-            using (StringReader reader = new StringReader(text))
-            {
-                string line = string.Empty;
-                while ((line = reader.ReadLine()) != null)
-                {
-                    fileList.Add(line);
                 }
             }
 

@@ -46,7 +46,7 @@ namespace GalreRo.ExternalEvents
                 }
                 catch (Exception exp)
                 {
-                    ErrorLogs.WriteErrorLogFile(eventResult.Operation_Type, eventResult.Product_Type, eventResult.Product_Name, eventResult.Product_ID, exp.Message.ToString(), exp.StackTrace.ToString());
+                    ErrorLogs.WriteErrorLogFile(eventResult.Operation_Type, eventResult.Product_Type, eventResult.Product_Name, eventResult.Product_ID, exp.Message, exp.StackTrace);
                     tg.RollBack();
                     GetProductCalculationDataEventResult.status = eventResult;
                     return;

@@ -97,14 +97,14 @@ namespace GalreRo.ExternalEvents
                 {
                     if (ex.Message.Contains("The model was saved by a later version of Revit."))
                     {
-                        TaskDialog.Show("Version", ex.Message.ToString());
+                        TaskDialog.Show("Version", ex.Message);
                         status.FE_Show_Erorr_Message = false;
                     }
 
                     tg.RollBack();
                     status.Status = false;
                     status.FE_Show_Erorr_Message = true;
-                    ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, ex.Message.ToString(), ex.StackTrace.ToString());
+                    ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, ex.Message, ex.StackTrace);
                     ImportEventResult.status = status;
                     return;
                 }

@@ -41,7 +41,7 @@ namespace GalreRo.ExternalEvents
             }
             catch (Exception ex)
             {
-                Error.ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, ex.Message.ToString(), ex.StackTrace.ToString());
+                Error.ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, ex.Message, ex.StackTrace);
                 OpenExternalLinkEventResult.status = status;
                 return;
             }

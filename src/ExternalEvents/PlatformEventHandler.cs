@@ -29,7 +29,7 @@ namespace GalreRo.ExternalEvents
             platformResponse.installer_version = Constants.Constants.PLUGIN_VERSION;
             platformResponse.version = Constants.Constants.REVIT_VERSION;
             status.platform_response = platformResponse;
-            status.Status = status.Status = true;
+            status.Status = true;
             PlatformEventResult.status = status;
         }
 

@@ -96,7 +96,7 @@ namespace GalreRo.ExternalEvents
                 {
                     tg.RollBack();
                     status.Status = false;
-                    Error.ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, ex.Message.ToString(), ex.StackTrace.ToString());
+                    Error.ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, ex.Message, ex.StackTrace);
                     ReplaceSystemEventResult.status = status;
                     return;
                 }

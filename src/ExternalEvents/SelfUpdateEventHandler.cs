@@ -59,7 +59,7 @@ namespace GalreRo.ExternalEvents
             {
                 status.Status = false;
                 status.FE_Show_Erorr_Message = true;
-                ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, e.Message.ToString(), e.StackTrace.ToString());
+                ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, e.Message, e.StackTrace);
                 SelfUpdateEventResult.status = status;
                 return;
             }

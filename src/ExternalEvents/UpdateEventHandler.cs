@@ -31,7 +31,6 @@ namespace GalreRo.ExternalEvents
 
         public void Execute(UIApplication app)
         {
-            UIDocument activeUIDocument = app.ActiveUIDocument;
             Document doc = app.ActiveUIDocument.Document;
 
             EventResult status = new EventResult();
@@ -110,7 +109,7 @@ namespace GalreRo.ExternalEvents
                 catch (Exception e)
                 {
                     tg.RollBack();
-                    ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, e.Message.ToString(), e.StackTrace.ToString());
+                    ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, e.Message, e.StackTrace);
                     UpdateEventResult.status = status;
                     return;
                 }

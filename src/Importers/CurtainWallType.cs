@@ -43,7 +43,7 @@ namespace GalreRo.Importers
 
             System.Type result = _mapping.MappingElementTypeByString(curtainWall.system_type);
 
-            Element curtainWallType = _elementCollector.GetElementOfTypeByName(revitDocument, result, curtainWall.name); ;
+            Element curtainWallType = _elementCollector.GetElementOfTypeByName(revitDocument, result, curtainWall.name);
             WallType curtainWallDuplicateType;
             BuiltInCategory builtInCategory;
             if (curtainWallType == null)

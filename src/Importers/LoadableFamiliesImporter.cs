@@ -8,13 +8,12 @@ namespace GalreRo.Importers
         public Family FamilyImport(Document doc, string importPathDirectory)
         {
             Family family = null;
-            bool isLoaded = false;
             if(!string.IsNullOrEmpty(importPathDirectory))
             {
                 using (Transaction t = new Transaction(doc, "Import Family"))
                 {
                     t.Start();
-                    isLoaded= doc.LoadFamily(importPathDirectory, out family);
+                    doc.LoadFamily(importPathDirectory, out family);
                     t.Commit();
                 }
             }

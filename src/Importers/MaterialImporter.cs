@@ -130,10 +130,10 @@ namespace GalreRo.Importers
             foreach (var material in materials)
             {
                 BulkImportResponse materialBulkImportResponse = new BulkImportResponse();                
-                materialBulkImportResponse.id = (string)(material.id).ToString();
-                materialBulkImportResponse.name = (string)material.name.ToString();                                
-                materialBulkImportResponse.image = (string)material.image.ToString();
-                materialBulkImportResponse.thumbnail = (string)material.thumbnail.ToString();                    
+                materialBulkImportResponse.id = material.id.ToString();
+                materialBulkImportResponse.name = material.name.ToString();                                
+                materialBulkImportResponse.image = material.image.ToString();
+                materialBulkImportResponse.thumbnail = material.thumbnail.ToString();                    
                 try
                 {
                     if(_materialsManager.Find(material.name) != null)
@@ -144,7 +144,7 @@ namespace GalreRo.Importers
                     {
                         materialBulkImportResponse.status = "imported";
                     }
-                    Material newMaterial = ImportCurrentMaterial(sandboxProp, material);
+                    ImportCurrentMaterial(sandboxProp, material);
 
                 }
                 catch (System.Exception)
@@ -227,8 +227,6 @@ namespace GalreRo.Importers
                         product = diffusePropertyCopy.GetSingleConnectedAsset();
                     }
 
-                    IList<AssetProperty> conAsset = diffusePropertyCopy.GetAllConnectedProperties();
-
                     if (product != null)
                     {
                         AssetPropertyString path = product.FindByName(UnifiedBitmap.UnifiedbitmapBitmap) as AssetPropertyString;
@@ -249,9 +247,9 @@ namespace GalreRo.Importers
             public byte Blue { get; set; }
             public ColorNumbers()
             {
-                this.Red = byte.Parse("255");
-                this.Green = byte.Parse("255");
-                this.Blue = byte.Parse("255");
+                this.Red = byte.MaxValue;
+                this.Green = byte.MaxValue;
+                this.Blue = byte.MaxValue;
             }
         }
     }

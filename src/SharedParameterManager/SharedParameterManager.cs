@@ -22,7 +22,7 @@ namespace GalreRo.SharedParameterManager
         public ForgeTypeId GetParameterBuiltinGroup(string name = "")
         {
             ForgeTypeId groupeType;
-            string groupName = (name != null && name != "0" && name != string.Empty) ? name : Constants.Constants.DEFAULT_PARAMETER_GROUP.ToString();
+            string groupName = (name != null && name != "0" && name != string.Empty) ? name : Constants.Constants.DEFAULT_PARAMETER_GROUP;
             groupeType = (ForgeTypeId)typeof(GroupTypeId).GetProperty(groupName).GetValue(null);
             return groupeType;
         }
