@@ -56,11 +56,6 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public class ExportOptions
-    {
-        public bool IncludeGeometricObjects { get; set; }
-    }
-
     public interface IExportContext
     {
         bool Start();
