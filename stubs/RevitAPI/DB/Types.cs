@@ -160,7 +160,7 @@ namespace Autodesk.Revit.DB
             foreach (var shell in new[] { Enumerable.Range(0, first).Reverse(), Enumerable.Range(last + 1, layers.Count - 1 - last) })
             {
                 int priority = 0;
-                foreach (int i in shell.Where(i => (int)layers[i].Function >= 1 && (int)layers[i].Function <= 5))
+                foreach (int i in shell.Where(i => layers[i].Function >= MaterialFunctionAssignment.Structure && layers[i].Function <= MaterialFunctionAssignment.Finish2))
                 {
                     if ((int)layers[i].Function < priority) errMap[i] = CompoundStructureError.BadShellOrder;
                     priority = Math.Max(priority, (int)layers[i].Function);
@@ -207,7 +207,7 @@ namespace Autodesk.Revit.DB
 
     public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
 
-    public enum WallFunction { Interior = 0, Exterior = 1, Foundation = 2, Retaining = 3, Soffit = 4, CoreShaft = 5 }
+    public enum WallFunction { Interior = 0, Exterior = 1, Foundation = 2, Retaining = 3, Soffit = 4, Coreshaft = 5 }
 
     public class WallType : HostObjAttributes
     {
