@@ -73,7 +73,7 @@ class Program
                 ((ExternalEvent)appType.GetField(job.handler.Replace("Handler", "Event")).GetValue(null)).Raise();
 
                 var resultType = assembly.GetTypes().First(t => t.Name == job.result);
-                object result = (object)resultType.GetField("status")?.GetValue(null) ?? resultType.GetProperty("Result").GetValue(null);
+                object result = resultType.GetField("status")?.GetValue(null) ?? resultType.GetProperty("Result").GetValue(null);
                 Console.WriteLine($"{step}: {JsonConvert.SerializeObject(result)}");
             }
         }

@@ -72,9 +72,9 @@ namespace Backend
                 if (request.HttpMethod == "POST")
                     Upload(request, response);
                 else if (request.HttpMethod != "GET")
-                    response.StatusCode = 405;
+                    response.StatusCode = (int)HttpStatusCode.MethodNotAllowed;
                 else if (!File.Exists(path))
-                    response.StatusCode = 404;
+                    response.StatusCode = (int)HttpStatusCode.NotFound;
                 else
                 {
                     byte[] body = File.ReadAllBytes(path);
@@ -84,7 +84,7 @@ namespace Backend
             }
             catch (Exception e)
             {
-                response.StatusCode = 500;
+                response.StatusCode = (int)HttpStatusCode.InternalServerError;
                 Console.Error.WriteLine(e);
             }
             response.Close();
@@ -94,7 +94,7 @@ namespace Backend
         {
             if (string.IsNullOrEmpty(request.Headers["Authorization"]))
             {
-                response.StatusCode = 401;
+                response.StatusCode = (int)HttpStatusCode.Unauthorized;
                 return;
             }
             // Latin-1 keeps every byte as one character, so the file part's bytes come back unchanged
@@ -113,7 +113,7 @@ namespace Backend
             }
             if (content == null)
             {
-                response.StatusCode = 400;
+                response.StatusCode = (int)HttpStatusCode.BadRequest;
                 return;
             }
             byte[] file = latin1.GetBytes(content);
@@ -127,7 +127,7 @@ namespace Backend
             byte[] answer = Encoding.UTF8.GetBytes("{\"url\":\"" + Address + location.Replace('\\', '/') + "\",\"storage_location\":\"" + location.Replace('\\', '/')
                 + "\",\"hash\":\"" + hash + "\",\"id\":\"" + id + "\",\"created_at\":\"" + now + "\",\"updated_at\":\"" + now + "\"}");
             response.ContentType = "application/json";
-            response.StatusCode = 201;
+            response.StatusCode = (int)HttpStatusCode.Created;
             response.OutputStream.Write(answer, 0, answer.Length);
         }
     }

@@ -103,11 +103,11 @@ namespace Autodesk.Revit.DB.Visual
         public void SetValueAsColor(Color color)
         {
             RequireEditable();
-            value = new[] { color.Red / 255.0, color.Green / 255.0, color.Blue / 255.0, 1 };
+            value = new[] { color.Red / (double)byte.MaxValue, color.Green / (double)byte.MaxValue, color.Blue / (double)byte.MaxValue, 1 };
         }
 
         public Color GetValueAsColor()
-            => new Color((byte)System.Math.Round(value[0] * 255), (byte)System.Math.Round(value[1] * 255), (byte)System.Math.Round(value[2] * 255));
+            => new Color((byte)System.Math.Round(value[0] * byte.MaxValue), (byte)System.Math.Round(value[1] * byte.MaxValue), (byte)System.Math.Round(value[2] * byte.MaxValue));
     }
 
     /// <summary>A property that only holds a connected asset (a map).</summary>

@@ -165,7 +165,7 @@ namespace GalreRo.Tests.Importers
         }
 
         /// <summary>
-        /// The done check: each importer leaves the type it names with its BIM id and date, each updater
+        /// Each importer leaves the type it names with its BIM id and date, each updater
         /// with a newer date changes the date (the product's importer and updater: the test above).
         /// </summary>
         [Fact]
