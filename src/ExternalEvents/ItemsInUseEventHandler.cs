@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using GalreRo.Collector.Interfaces;
-using GalreRo.ElementsInView.AllActiveViewElements;
 using GalreRo.ElementsInView.Interfaces;
 using GalreRo.Error;
 using GalreRo.ExternalEvents.Result;
