@@ -112,6 +112,7 @@ namespace GalreRo.ExternalEvents
                 }
                 catch (Exception exp)
                 {
+                    eventResult.FE_Show_Erorr_Message = true;
                     if (exp.Message.Contains("The model was saved by a later version of Revit."))
                     {
                         TaskDialog.Show("Version", exp.Message);
@@ -120,7 +121,6 @@ namespace GalreRo.ExternalEvents
 
                     tg.RollBack();
                     eventResult.Status = false;
-                    eventResult.FE_Show_Erorr_Message = true;
                     ErrorLogs.WriteErrorLogFile(eventResult.Operation_Type, eventResult.Product_Type, eventResult.Product_Name, eventResult.Product_ID, exp.Message, exp.StackTrace);
                     BulkImportEventResult.status = eventResult;
                     if (thread.IsAlive)

@@ -95,6 +95,7 @@ namespace GalreRo.ExternalEvents
                 }
                 catch (Exception ex)
                 {
+                    status.FE_Show_Erorr_Message = true;
                     if (ex.Message.Contains("The model was saved by a later version of Revit."))
                     {
                         TaskDialog.Show("Version", ex.Message);
@@ -103,7 +104,6 @@ namespace GalreRo.ExternalEvents
 
                     tg.RollBack();
                     status.Status = false;
-                    status.FE_Show_Erorr_Message = true;
                     ErrorLogs.WriteErrorLogFile(status.Operation_Type, status.Product_Type, status.Product_Name, status.Product_ID, ex.Message, ex.StackTrace);
                     ImportEventResult.status = status;
                     return;

@@ -61,7 +61,7 @@ namespace GalreRo.Tests.Handlers
         }
 
         [Fact]
-        public void Import_creates_the_type_with_its_layers_and_refuses_empty_data()
+        public void Import_creates_the_type_with_its_layers_and_refuses_empty_data_and_a_later_version()
         {
             Import("import-system.json");
             var wall = TypeNamed<WallType>("GR Brick Wall 365");
@@ -71,6 +71,11 @@ namespace GalreRo.Tests.Handlers
             App.ImportHandler.ImportData = "";
             App.ImportEvent.Raise();
             Assert.False(ImportEventResult.status.Status);
+
+            File.AppendAllText(Path.Combine(folder, "Door-Single.rfa"), "version=2026\n");
+            App.ImportHandler.ImportData = Data("import-product.json");
+            App.ImportEvent.Raise();
+            Assert.False(ImportEventResult.status.Status || ImportEventResult.status.FE_Show_Erorr_Message);
         }
 
         [Fact]
