@@ -57,6 +57,7 @@ namespace GalreRo.ExternalEvents
 
                     Element elementToSwap = _elementCollector.GetElementByGUUID(doc, mapType, Constants.Constants.BIM_UUID, importProd.system.id);
 
+                    status.Status = true;
                     if (elementToSwap == null)
                     {
                         var systemTypeImport = new SystemTypeImport(app, ReplaceData);
@@ -76,7 +77,6 @@ namespace GalreRo.ExternalEvents
                             element.ChangeTypeId(elementToSwap.Id);
                         }
 
-                        status.Status = true;
                         Altatia_NGP.WarningCatcher.WarningSwallower.setFailureDialogSuppressor(t);
                         t.Commit();
                     }
