@@ -399,9 +399,9 @@ namespace GalreRo.RevitDBManager
                 if (appearanceAsset == null)
                 {
                     appearanceAsset = AppearanceAssetElement.Create(revitDocument, appearanceData.name, materialAssetToEdit);
-                    material.AppearanceAssetId = appearanceAsset.Id;
                     revitDocument.Regenerate();
                 }
+                material.AppearanceAssetId = appearanceAsset.Id;
 
                 using (AppearanceAssetEditScope editScope = new AppearanceAssetEditScope(revitDocument))
                 {
@@ -987,7 +987,7 @@ namespace GalreRo.RevitDBManager
             }
             catch (Exception)
             {
-
+                throw;
             }
 
         }
@@ -1002,7 +1002,7 @@ namespace GalreRo.RevitDBManager
             }
             catch (Exception)
             {
-                return response;
+                throw;
             }
             return response;
         }

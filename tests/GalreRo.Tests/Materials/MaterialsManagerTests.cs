@@ -158,6 +158,17 @@ namespace GalreRo.Tests.Materials
 
             // an article without the appearance of its type leaves the material alone
             Assert.False(Change(() => manager.SetMaterialAppearanceAssetData(session.UIApplication, materials[0], Article("Oak", "plastic"))));
+
+            // an appearance that is already in the document is the material's appearance too
+            var walnut = Article("Walnut");
+            walnut.generic_appearance = new GenericMaterialAppearanceTab { name = "Oak look", glossiness = "0", generic_image_fade = "100" };
+            var walnutMaterial = Change(() =>
+            {
+                var m = manager.Create(walnut.name);
+                manager.SetMaterialAppearanceAssetData(session.UIApplication, m, walnut);
+                return m;
+            });
+            Assert.Equal(materials[0].AppearanceAssetId, walnutMaterial.AppearanceAssetId);
         }
 
         [Fact]
@@ -239,6 +250,11 @@ namespace GalreRo.Tests.Materials
                 new FilteredElementCollector(doc).OfClass(typeof(PropertySetElement)).Select(e => e.Name).OrderBy(n => n).ToArray());
             Assert.Equal(1000 * 0.028316846592, ((PropertySetElement)doc.GetElement(material.StructuralAssetId)).GetStructuralAsset().Density, 9);
             Assert.Equal("New thermal", doc.GetElement(material.ThermalAssetId).Name);
+
+            // a name that another material has is not taken, and the update fails
+            Change(() => manager.Create("Taken"));
+            Assert.ThrowsAny<Exception>(() => Change(() => manager.UpdateMaterial(material, Article("Taken"))));
+            Assert.Equal("New", material.Name);
         }
     }
 }
