@@ -91,7 +91,7 @@ namespace GalreRo.RevitDBManager
             }
             catch (Exception)
             {
-               
+                throw;
             }
             return import_structures;
         }

@@ -36,7 +36,7 @@ namespace GalreRo.Tests.DataLayer
         }
 
         [Fact]
-        public void GetMultipleProducts_reads_systems_and_materials_and_is_empty_on_bad_data()
+        public void GetMultipleProducts_reads_systems_and_materials_and_throws_on_bad_data()
         {
             var systems = parser.GetMultipleProducts("[{\"import_type\":\"SYSTEM\",\"id\":\"a\"},{\"import_type\":\"system\",\"id\":\"b\"}]");
             Assert.Equal(new[] { "a", "b" }, systems.system.Select(s => s.id));
@@ -45,9 +45,8 @@ namespace GalreRo.Tests.DataLayer
             var materials = parser.GetMultipleProducts("[{\"import_type\":\"material\",\"id\":\"m\",\"articles\":[]}]");
             Assert.Equal("m", materials.materials.Single().id);
 
-            var bad = parser.GetMultipleProducts("[]");
-            Assert.Null(bad.import_type);
-            Assert.Null(bad.system);
+            Assert.ThrowsAny<System.Exception>(() => parser.GetMultipleProducts("[]"));
+            Assert.ThrowsAny<JsonException>(() => parser.GetMultipleProducts("[{\"import_type\":\"system\",\"layers\":7}]"));
         }
 
         [Fact]
