@@ -141,7 +141,7 @@ namespace GalreRo.RevitDBManager
 				GetFamilyImportedSymbols(familyDoc, ref importedFamSymbols, ref excepted);
 				if (excepted.FirstOrDefault() != null && excepted.FirstOrDefault() != " ")
 				{
-					SelectType selectType = new SelectType(excepted, familyDoc, loadanleFamilyName, disableMoveButtons, importedFamSymbols);
+					using SelectType selectType = new SelectType(excepted, familyDoc, loadanleFamilyName, disableMoveButtons, importedFamSymbols);
 					bool result = SelectedTypesForLoad(familyDoc, sandboxProp, fts, excepted, selectType);
 					if (result == false)
 					{
@@ -253,7 +253,7 @@ namespace GalreRo.RevitDBManager
 				var symbFamImported = ImportedFamilySymbols(loadanleFamilyName, tempSymbol, notImportedFamSymbols);
 				var typesForCreate = notImportedFamSymbols.Except(symbFamImported).OrderBy(e => e).Where(e => e != " ").ToList();
 
-				SelectType selectType = new SelectType(typesForCreate, familyDoc, loadanleFamilyName, disableMoveButtons, symbFamImported);
+				using SelectType selectType = new SelectType(typesForCreate, familyDoc, loadanleFamilyName, disableMoveButtons, symbFamImported);
 
 				if (symbFamImported.Count != 0)
 				{
