@@ -88,7 +88,7 @@ namespace GalreRo.Importers
                         }
                         else
                         {
-                            MaterialName materialNameForm = new MaterialName();
+                            using MaterialName materialNameForm = new MaterialName();
                             materialNameForm.materialName = materialName;
                             if (!sandboxProp)
                             {                           
@@ -136,7 +136,7 @@ namespace GalreRo.Importers
                 materialBulkImportResponse.thumbnail = material.thumbnail.ToString();                    
                 try
                 {
-                    if(_materialsManager.Find(material.name) != null)
+                    if(material.articles.Any(a => _materialsManager.Find(a.name ?? "") != null))
                     {
                         materialBulkImportResponse.status = "overwritten";
                     }
@@ -144,7 +144,10 @@ namespace GalreRo.Importers
                     {
                         materialBulkImportResponse.status = "imported";
                     }
-                    ImportCurrentMaterial(sandboxProp, material);
+                    if (ImportCurrentMaterial(sandboxProp, material) == null)
+                    {
+                        materialBulkImportResponse.status = "failed";
+                    }
 
                 }
                 catch (System.Exception)

@@ -4,6 +4,7 @@ using GalreRo.Export;
 using GalreRo.ExternalEvents;
 using GalreRo.Models.Calculation;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using RevitStandIn;
 using System;
 using System.Collections.Generic;
@@ -79,7 +80,7 @@ namespace GalreRo.Tests.Handlers
         }
 
         [Fact]
-        public void Bulk_import_reports_each_system_imported_then_overwritten()
+        public void Bulk_import_reports_each_system_and_material_imported_then_overwritten()
         {
             App.BulkImportHandler.ImportData = Data("bulk-import.json");
             App.BulkImportEvent.Raise();
@@ -87,6 +88,14 @@ namespace GalreRo.Tests.Handlers
             App.BulkImportEvent.Raise();
             Assert.Equal(new[] { "overwritten", "overwritten" }, BulkImportEventResult.status.bulkImportResponse.Select(r => r.status));
             Assert.NotNull(TypeNamed<FloorType>("GR Screed Floor 80"));
+
+            // a material is made under its article's name, not the product's
+            var material = JObject.Parse(Data("import-material.json"))["data"];
+            material["image"] = material["thumbnail"] = "";
+            App.BulkImportHandler.ImportData = new JArray(material).ToString();
+            App.BulkImportEvent.Raise();
+            App.BulkImportEvent.Raise();
+            Assert.Equal("overwritten", BulkImportEventResult.status.bulkImportResponse.Single().status);
         }
 
         [Fact]
