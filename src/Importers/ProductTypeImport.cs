@@ -43,7 +43,7 @@ namespace GalreRo.Importers
                 if (loadableFamilyProductData.file_url != null 
                     && loadableFamilyProductData.file_name != null 
                     && loadableFamilyProductData.file_url != string.Empty
-                    && loadableFamilyProductData.file_name != null)
+                    && loadableFamilyProductData.file_name != string.Empty)
                 {
 
                     var familyLibraryDestPath = _httpRequest.FamilyDownloadProccess(revitDocument, loadableFamilyProductData.file_url, loadableFamilyProductData.file_name);

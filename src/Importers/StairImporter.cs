@@ -50,6 +50,12 @@ namespace GalreRo.Importers
                         .FirstOrDefault();
                 }
 
+                if (stair == null)
+                {
+                    eventRsults.FE_Show_Erorr_Message = true;
+                    return eventRsults;
+                }
+
                 using (Transaction transaction = new Transaction(revitDocument, "Duplicate Stair"))
                 {
                     transaction.Start();

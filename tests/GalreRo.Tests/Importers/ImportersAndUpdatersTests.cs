@@ -118,7 +118,7 @@ namespace GalreRo.Tests.Importers
         }
 
         [Fact]
-        public void Stair_and_railing_types_are_made_from_the_German_families_of_their_system_types()
+        public void Stair_and_railing_types_are_made_from_the_German_families_of_their_system_types_and_a_stair_of_neither_is_refused()
         {
             Open(new Session(LanguageType.German));
 
@@ -129,6 +129,8 @@ namespace GalreRo.Tests.Importers
             Assert.Equal("Ortbetontreppe", stairType.FamilyName);
             Assert.Equal("st-concrete", Value(stairType, C.BIM_UUID));
             Assert.Equal("Geländer", Named<RailingType>("GR Steel Railing").FamilyName);
+
+            Assert.False(Import(Data("import-stair.json").Replace("GR Concrete Stair", "GR Spiral Stair").Replace("Cast-In-Place Stair", "Spiral Stair")).Status);
         }
 
         [Fact]
@@ -151,7 +153,7 @@ namespace GalreRo.Tests.Importers
         }
 
         [Fact]
-        public void An_updated_product_keeps_the_BIM_ids_of_its_types()
+        public void An_updated_product_keeps_the_BIM_ids_of_its_types_and_one_without_a_file_name_is_refused()
         {
             // the family file comes from the backend stand-in, not from an earlier run
             File.Delete(Path.Combine(Directory.CreateDirectory(C.DOWNLOAD_FOLEDER).FullName, "Door-Single.rfa"));
@@ -162,6 +164,8 @@ namespace GalreRo.Tests.Importers
             var types = family.GetFamilySymbolIds().Select(id => doc.GetElement(id)).OrderBy(t => t.Name)
                 .Select(t => t.Name + ": " + Value(t, C.BIM_UUID) + " " + Value(t, C.BIM_UPDATED_AT));
             Assert.Equal(new[] { "800 x 2000: t-door-800 1733940000", "900 x 2100: t-door-900 1733940000" }, types);
+
+            Assert.False(Import(Data("import-product.json").Replace("\"Door-Single.rfa\"", "\"\"")).Status);
         }
 
         /// <summary>
